@@ -1,0 +1,10 @@
+namespace CatalogServicesUI
+{
+  public interface IFormattedSearchDefinition
+  {
+    /// <summary>
+    /// Returns the definition as text ready for output.
+    /// </summary>
+    string AsFormattedOutput();
+  }
+}

@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using System.Diagnostics;
+
+namespace LANVARIO.MelsaNex
+{
+    class CoordSysTranslator
+    {
+
+        private Dictionary<string, string> _teltaTroToExternal = new Dictionary<string,string>();
+        private Dictionary<string, string> _externalToTeltaTro = new Dictionary<string, string>();
+
+
+        public static CoordSysTranslator LoadTranslations(string file)
+        {
+            CoordSysTranslator rtn = new CoordSysTranslator();
+
+            try
+            {
+                XmlDocument translationDoc = new XmlDocument();
+                // Null resolver stops the document from fetching external DTDs or entities.
+                translationDoc.XmlResolver = null;
+                translationDoc.Load(file);
+                XmlNodeList nodes = translationDoc.DocumentElement.SelectNodes("/configuration/CrsTranslations/Translation");
+                foreach (XmlNode node in nodes)
+                {
+                    // A duplicate key or a missing attribute throws and stops loading. Earlier
+                    // entries are kept, and the two maps can then differ by one entry.
+                    rtn._teltaTroToExternal.Add(node.Attributes["TeltaTro"].Value, node.Attributes["External"].Value);
+                    rtn._externalToTeltaTro.Add(node.Attributes["External"].Value, node.Attributes["TeltaTro"].Value);
+                }
+
+            }
+            catch (Exception ex)
+            {
+                // On any load error the translator is still returned; with no entries, it passes
+                // every value through unchanged.
+                Trace.WriteLine(String.Format("Error loading CoordSys Translations from file '{0}'. Error: {1}", file, ex.Message));
+            }
+
+            return rtn;
+        }
+
+
+
+        /// <summary>
+        /// Lookups are case-sensitive. Unknown values come back as given, and a null argument
+        /// throws.
+        /// </summary>
+        public string TeltaTroToExternal(string externalCoordSys)
+        {
+            string val = "";
+            if (!_teltaTroToExternal.TryGetValue(externalCoordSys, out val))
+            {
+                return externalCoordSys;
+            }
+
+            return val;
+        }
+
+        public string ExternalToTeltaTro(string teltaTroCoordSys)
+        {
+            string val = "";
+            if (!_externalToTeltaTro.TryGetValue(teltaTroCoordSys, out val))
+            {
+                return teltaTroCoordSys;
+            }
+
+            return val;
+
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace LANVARIO.MelsaNex
+{
+    public struct FloatState
+    {
+        public RECT Rect;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Windows;
+using System.Windows.Controls;
+using TeltaTro;
+
+
+
+namespace LANVARIO.MelsaNex
+{
+}

@@ -1,0 +1,110 @@
+using System;
+using System.Xml;
+using System.Windows;
+
+using CatalogServicesUI;
+
+namespace LANVARIO.MelsaNex
+{
+    internal class WfsParams
+    {
+        private const string DEFAULT_VERSION = "1.0.0";
+
+        private string _typename;
+        private string _srs;
+        private string _mapbasicCoordSys;
+        private string _prjCoordSys;
+        private string _version;
+
+        public WfsParams(WebServiceUrl webUrl)
+        {
+            _typename = webUrl.GetParam("typename");
+
+            string url = webUrl.BaseUrl + @"?SERVICE=WFS&REQUEST=GetCapabilities";
+
+            try
+            {
+                XmlNodeList obList = null;
+
+                System.Net.WebRequest webRequest = System.Net.WebRequest.Create(url);
+                System.Net.WebResponse response = webRequest.GetResponse();
+                System.IO.Stream s = response.GetResponseStream();
+
+                XmlTextReader xmlReader = new XmlTextReader(url, s);
+                xmlReader.XmlResolver = null;
+                XmlDocument xmldoc = new XmlDocument();
+                xmldoc.Load(xmlReader);
+                s.Close();
+
+                obList = xmldoc.GetElementsByTagName("FeatureType");
+
+                foreach (XmlNode obType in obList)
+                {
+                    if (obType["Name"].InnerText == _typename)
+                    {
+                        _srs = obType["SRS"].InnerText;
+                        break;
+                    }
+                }
+
+                _mapbasicCoordSys = InteropHelper.GetCoordSysFromEPSG(_srs);
+                _prjCoordSys = _mapbasicCoordSys.Replace("Earth Projection", "");
+            }
+            catch (Exception ex)
+            {
+                string msg = ResourceManager.GetString("LANVARIO.MelsaNex.WfsParams.GetCapabilityError") +
+                    "(" + url + ")";
+
+                MessageBox.Show(
+                    msg,
+                    CatalogServicesUI.ResourceManager.GetString("CatalogBrowser"),
+                    MessageBoxButton.OK,
+                    MessageBoxImage.Information);
+
+                throw ex;
+            }
+
+            _version = webUrl.GetParamUseDefaultIfNullOrEmpty("version", DEFAULT_VERSION);
+        }
+
+        public string Typename
+        {
+            get
+            {
+                return _typename;
+            }
+        }
+
+        public string Srs
+        {
+            get
+            {
+                return _srs;
+            }
+        }
+
+        public string MapBasicCoordSys
+        {
+            get
+            {
+                return _mapbasicCoordSys;
+            }
+        }
+
+        public string PrjCoordSys
+        {
+            get
+            {
+                return _prjCoordSys;
+            }
+        }
+
+        public string Version
+        {
+            get
+            {
+                return _version;
+            }
+        }
+    }
+}
