@@ -1,5 +1,5 @@
 using System.Globalization;
-using TeltaTro.MelsaNex.Interop.InteropServices;
+using static TeltaTro.MelsaNex.Interop.InteropServices;
 
 namespace LANVARIO.MelsaNex
 {
