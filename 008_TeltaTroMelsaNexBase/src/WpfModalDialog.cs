@@ -25,6 +25,22 @@ namespace TeltaTro.MelsaNex.Base
                                     IntPtr hWnd
                                 );
 
+        public WpfModalDialog()
+        {
+        }
+
+        /// <summary>
+        /// For dialogs that a host controller opens; the base dialog itself needs nothing from it.
+        /// </summary>
+        public WpfModalDialog(object controller)
+        {
+        }
+
+        /// <summary>
+        /// Title text a dialog sets beside its Title.
+        /// </summary>
+        public string OverrideTitle { get; set; }
+
         private void SetDialogStyle() 
         {
           const Int32 WS_MAXIMIZEBOX = 0x10000;
@@ -34,12 +50,14 @@ namespace TeltaTro.MelsaNex.Base
           const Int32 WS_POPUP       = unchecked((Int32)0x80000000);
           const Int32 DS_MODALFRAME  = 0x80;
 
-          Int32 style = Win32Helper.GetWindowLong(_windowInteropHelper.Handle, (int)Win32Helper.Win32Const.GWL_STYLE);
+          // A helper of its own, since _windowInteropHelper is set only by ShowModalDialog.
+          IntPtr handle = new WindowInteropHelper(this).Handle;
+          Int32 style = Win32Helper.GetWindowLong(handle, (int)Win32Helper.Win32Const.GWL_STYLE);
           // Caller-supplied bits are cleared along with the minimize and maximize boxes; bits not
           // set stay unchanged.
           style &= ~(_removeWindowStyles | WS_MAXIMIZEBOX | WS_MINIMIZEBOX);
           style |= WS_POPUP | DS_MODALFRAME;
-          Win32Helper.SetWindowLong(_windowInteropHelper.Handle, (int)Win32Helper.Win32Const.GWL_STYLE, style);
+          Win32Helper.SetWindowLong(handle, (int)Win32Helper.Win32Const.GWL_STYLE, style);
         }
         protected override void OnSourceInitialized(EventArgs e)
         {
@@ -60,9 +78,9 @@ namespace TeltaTro.MelsaNex.Base
         protected override void OnClosing(CancelEventArgs e)
         {
             // Re-enable the owner while this window still exists, so Windows can hand activation
-            // back to the owner.
+            // back to the owner; not when a handler has cancelled the closing.
             base.OnClosing(e);
-            if (_windowInteropHelper != null && _reenable)
+            if (!e.Cancel && _windowInteropHelper != null && _reenable)
             {
                 EnableWindow(_windowInteropHelper.Owner, true);
             }
