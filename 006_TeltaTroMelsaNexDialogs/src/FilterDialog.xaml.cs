@@ -376,7 +376,8 @@ namespace TeltaTro.MelsaNex.Dialogs
             if (colType == SortItem.ColumnType.StringColumn || colType == SortItem.ColumnType.DateTimeColumn)
             {
                 // A value is unquoted only when it has a quote at both ends. Any other value is
-                // passed on unchanged.
+                // passed on unchanged. Stored constants end in a space, which is trimmed first.
+                opString = opString?.Trim();
                 if (opString != null && opString.StartsWith("\"", StringComparison.Ordinal) && opString.EndsWith("\"", StringComparison.Ordinal))
                 {
                     opString = _sortFilterController.GetUnquotedString(opString);
@@ -837,6 +838,7 @@ namespace TeltaTro.MelsaNex.Dialogs
             
             // Removing by _originalExpression before adding keeps at most one entry per column.
             // Applying again replaces the earlier filter instead of adding a second one.
+            var previousFilter = _filteredItems.HasFilter(_originalExpression) ? _filteredItems.GetFilter(_originalExpression) : null;
             _filteredItems.RemoveFilter(_originalExpression);
 
             int firstOperator, secondOperator;
@@ -853,10 +855,16 @@ namespace TeltaTro.MelsaNex.Dialogs
                 _originalColumnName, _columnName, displayExpr, displayExpr, firstOperator, firstConst,
                 secondOperator, secondConst, orOperator));
 
-            // The dialog stays open after Apply; only Close ends it. If the run fails, the entry
-            // added above stays in _filteredItems, but _columnHasFilter keeps its previous value.
+            // The dialog stays open after Apply; only Close ends it. If the run fails, the earlier
+            // filter of this column is put back in place of the new one.
             if (!_sortFilterController.GenerateAndRunCommand(null, _filteredItems, QueryType.Filter, true))
             {
+                _filteredItems.RemoveFilter(_originalExpression);
+                if (previousFilter != null)
+                {
+                    _filteredItems.AddFilter(previousFilter);
+                }
+
                 e.Handled = true;
                 return;
             }
@@ -893,7 +901,7 @@ namespace TeltaTro.MelsaNex.Dialogs
                     return;
                 }
 
-                txt = txt.ToLower(CultureInfo.CurrentCulture);
+                txt = txt.ToLowerInvariant();
                 // The order of these tests matters. Two-character operators are tested before "<"
                 // and ">". "=" is tested after them because "<=" and ">=" also contain "=". "not
                 // like" must be tested before "like".
