@@ -108,10 +108,19 @@ namespace LANVARIO.Ogc.Filter
                 // WriteFeatureId overloads below can emit FeatureId elements directly.
                 case FilterType.FeatureId :
                     // NOTE: currently not supporting FeatureID filters. Throw an exception.
-                    throw (new NotSupportedException(String.Format(ResourceManager.GetString("FilterWriter.UnsupportedFilter"), filter.FilterType)));
+                    throw Unsupported(filter);
                 default :
-                    throw (new NotSupportedException(String.Format(ResourceManager.GetString("FilterWriter.UnsupportedFilter"), filter.FilterType)));
+                    throw Unsupported(filter);
             }
+        }
+
+        /// <summary>
+        /// Kept out of Write so that writing a filter does not load the WPF string resources,
+        /// which are not there on every runtime.
+        /// </summary>
+        private static NotSupportedException Unsupported(IFilter filter)
+        {
+            return new NotSupportedException(String.Format(ResourceManager.GetString("FilterWriter.UnsupportedFilter"), filter.FilterType));
         }
 
         //----------------------------------------------------------------------------------------

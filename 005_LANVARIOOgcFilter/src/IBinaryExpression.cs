@@ -55,11 +55,11 @@ namespace LANVARIO.Ogc.Filter
 			{
 				return true;
 			}
-			// Any subclass matches, so Add(a, b) equals Sub(a, b) and PropertyIsLessThan(a, b)
-			// equals PropertyIsGreaterThan(a, b); only the operands are compared, in order.
+			// Only the same operator matches, so Add(a, b) differs from Sub(a, b); the operands
+			// are compared in order.
 			AbstractBinaryExpression pile = obj as AbstractBinaryExpression;
 			
-			if(pile == null)
+			if(pile == null || pile.GetType() != GetType())
 			{
 				return false;
 			}

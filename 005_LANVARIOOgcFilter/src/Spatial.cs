@@ -74,10 +74,10 @@ namespace LANVARIO.Ogc.Filter
 			{
 				return true;
 			}
-			// Any SpatialFilter subclass is accepted, so a Contains and an Intersects with the
-			// same property and geometry compare equal; FilterType is not compared.
+			// Only the same operator matches, so a Contains and a Within with the same property
+			// and geometry differ.
 			SpatialFilter ss = obj as SpatialFilter;
-			if(ss == null)
+			if(ss == null || ss.GetType() != GetType())
 			{
 				return false;
 			}

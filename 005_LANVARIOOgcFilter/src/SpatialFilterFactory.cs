@@ -53,10 +53,9 @@ namespace LANVARIO.Ogc.Filter
 				filter = new Within(propertyName, geometry);
 				break;
             
-			// Returns null for any non-spatial type; the assertion condition is always true, so it
-			// never fires and callers must check for null.
+			// Returns null for any non-spatial type, after failing in debug builds.
 			default:
-				Debug.Assert(true, string.Format("unsupported FilterType {0} [{1}]", filterType, filterType.ToString()));
+				Debug.Fail(string.Format("unsupported FilterType {0} [{1}]", filterType, filterType.ToString()));
                 break;
             }                                                   
 			return filter;

@@ -81,14 +81,12 @@ namespace LANVARIO.Ogc.Filter
         }
 
         /// <summary>
-        /// Creates OGC filter object of type 'PropertyIsEqualTo'.
+        /// Creates OGC filter object of type 'PropertyIsEqualTo'. The value is compared whole and
+        /// not parsed as search text, since identifiers may hold ",", "=" or " AND ".
         /// </summary>
-        /// <remarks>
-        /// see <see cref="Utilities.ParsePropertyFilterString"/>
-        /// </remarks>
         public static IFilter CreatePropertyIsEqualToFilter(String value, string propertyName, System.Xml.XmlNamespaceManager namespaces)
         {
-            return ParsePropertyFilterString(value, propertyName, FilterType.PropertyIsEqualTo, namespaces);
+            return new PropertyIsEqualTo(new PropertyName(null, string.IsNullOrEmpty(propertyName) ? "AnyText" : propertyName), new Literal(value));
         }
 
         public static String ParsePropertyFilterString_Description()
@@ -129,7 +127,7 @@ namespace LANVARIO.Ogc.Filter
                     {
                         IFilter o = ParsePropertyFilterString(s.Trim(), propertyName, filterType, namespaces);
                         // Parts that produce no filter, such as empty text between separators, are
-                        // dropped. If every part is dropped, the result is null.
+                        // dropped. A single part left is returned alone; none left gives null.
                         if (o != null)
                         {
                             filterList.Add(o);
@@ -138,7 +136,7 @@ namespace LANVARIO.Ogc.Filter
 
                     if (filterList.Count > 0)
                     {
-                        ret = new And(filterList);
+                        ret = filterList.Count == 1 ? filterList[0] : new And(filterList);
                     }
                 }
                 else if (propertyString.Contains(" OR "))
@@ -155,7 +153,7 @@ namespace LANVARIO.Ogc.Filter
 
                     if (filterList.Count > 0)
                     {
-                        ret = new Or(filterList);
+                        ret = filterList.Count == 1 ? filterList[0] : new Or(filterList);
                     }
                 }
                 else
@@ -183,9 +181,8 @@ namespace LANVARIO.Ogc.Filter
             string filterPropertyValue = null;
             if (propertyString.Contains("="))
             {
-                // Only the first two '=' pieces are used, so in "a=b=c" the value is "b" and "c"
-                // is lost.
-                string[] parts = propertyString.Split('=');
+                // Split at the first '=' only, so in "a=b=c" the value is "b=c".
+                string[] parts = propertyString.Split(new char[] { '=' }, 2);
                 localPropertyName = parts[0].Trim();
                 filterPropertyValue = parts[1].Trim();
             }

@@ -47,8 +47,7 @@ namespace LANVARIO.Ogc.Ows
         {
             _lowerCornerPoint = new Point(lowerCornerCoord1, lowerCornerCoord2);
             _upperCornerPoint = new Point(upperCornerCoord1, upperCornerCoord2);
-            // Point.ToString uses the current culture, so in a comma-decimal locale the stored
-            // corner text can differ from the text later written as GML.
+            // Point.ToString writes the same culture-independent text as the GML output.
             _lowerCorner = _lowerCornerPoint.ToString();
             _upperCorner = _upperCornerPoint.ToString();
         }
@@ -136,7 +135,7 @@ namespace LANVARIO.Ogc.Ows
             if (CoordinateReferenceSystem != null)
             {
                 xmlWriter.WriteAttributeString("srsName", CoordinateReferenceSystem);
-                xmlWriter.WriteAttributeString("srsDimensions", _dimensions.ToString());
+                xmlWriter.WriteAttributeString("srsDimension", _dimensions.ToString());
             }
             xmlWriter.WriteElementString("gml", "lowerCorner", null, string.Format("{0} {1}", XmlConvert.ToString(_lowerCornerPoint.X), XmlConvert.ToString(_lowerCornerPoint.Y)));
             xmlWriter.WriteElementString("gml", "upperCorner", null, string.Format("{0} {1}", XmlConvert.ToString(_upperCornerPoint.X), XmlConvert.ToString(_upperCornerPoint.Y)));
@@ -163,19 +162,19 @@ namespace LANVARIO.Ogc.Ows
         #region Protected and Private Methods
 
         /// <summary>
-        /// A minus sign gets a space before it, so "10-20" reads as "10 -20". The split count is
-        /// capped at numDimensions, and surplus values stay in the last piece, which then fails to
-        /// parse. Repeated spaces give empty pieces, which throw a FormatException. Returns the
-        /// normalised text, so "1-2" is stored as "1 -2".
+        /// A minus sign after a digit gets a space before it, so "10-20" reads as "10 -20" while
+        /// "1e-5" stays one number. The split count is capped at numDimensions, and surplus values
+        /// stay in the last piece, which then fails to parse. Repeated spaces are skipped. Returns
+        /// the normalised text, so "1-2" is stored as "1 -2".
         /// </summary>
         protected static string ValidatePositionType(string positionType, int numDimensions, double[] dd)
         {
             if (positionType == null)
                 throw new ArgumentNullException("positionType");
-            positionType = positionType.Replace("-", " -");
+            positionType = System.Text.RegularExpressions.Regex.Replace(positionType, "(?<=[0-9.])-", " -");
             char[] separators = {' '};
             positionType = positionType.Trim();
-            var splits = positionType.Split(separators, numDimensions);
+            var splits = positionType.Split(separators, numDimensions, StringSplitOptions.RemoveEmptyEntries);
             var index = 0;
             foreach (var split in splits)
                 dd[index++] = double.Parse(split, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
@@ -226,7 +225,7 @@ namespace LANVARIO.Ogc.Ows
 
             public override string ToString()
             {
-                return string.Format("{0} {1}", X, Y);
+                return string.Format("{0} {1}", XmlConvert.ToString(X), XmlConvert.ToString(Y));
             }
 
             #endregion

@@ -137,14 +137,12 @@ namespace LANVARIO.Ogc.Ows.Client
             XPathNavigator npath = node.CreateNavigator();
             _serviceProvider.Name = XmlUtilities.GetChildString(npath, "ProviderName", "http://www.opengis.net/ows");
 
-            // Only the first ProviderSite is read, and its first attribute is taken as the site
-            // whatever that attribute's name is. The order of attributes in the document therefore
-            // decides the value.
+            // Only the first ProviderSite is read; the site is its xlink:href.
             XPathNodeIterator nodes = npath.SelectChildren("ProviderSite", "http://www.opengis.net/ows");
             if (nodes.MoveNext())
             {
                 XPathNavigator npathWeb = nodes.Current;
-                if (npathWeb.MoveToFirstAttribute())
+                if (npathWeb.MoveToAttribute("href", "http://www.w3.org/1999/xlink"))
                 {
                     _serviceProvider.Site = npathWeb.Value;
                 }
@@ -282,15 +280,14 @@ namespace LANVARIO.Ogc.Ows.Client
                                                 string voice = npathPhoneSub.Value;
                                                 if (voice != null)
                                                 {
-                                                    // A comma-separated value becomes several numbers.
-                                                    // The pieces are not trimmed, so "1, 2" yields "1"
-                                                    // and " 2".
+                                                    // A comma-separated value becomes several numbers,
+                                                    // each trimmed, so "1, 2" yields "1" and "2".
                                                     if (voice.IndexOf(',') >= 0)
                                                     {
                                                         string[] parts = voice.Split(new []{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i];
+                                                            string val = parts[i].Trim();
                                                             contactInfo.Telephone.AddVoice(val);
                                                         }
                                                     }
@@ -311,7 +308,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = facsimile.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i];
+                                                            string val = parts[i].Trim();
                                                             contactInfo.Telephone.AddFacsimile(val);
                                                         }
                                                     }
@@ -343,21 +340,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                 string dp = npathAddressSub.Value;
                                                 if (dp != null)
                                                 {
-                                                    if (dp.IndexOf(',') >= 0)
-                                                    {
-                                                        // Every comma splits the value, so a delivery point
-                                                        // such as "Main St, Suite 4" becomes two entries.
-                                                        string[] parts = dp.Split(new[]{','});
-                                                        for (int i = 0; i < parts.Length; i++)
-                                                        {
-                                                            string val = parts[i];
-                                                            contactInfo.Address.AddDeliveryPoint(val);
-                                                        }
-                                                    }
-                                                    else
-                                                    {
-                                                        contactInfo.Address.AddDeliveryPoint(dp);
-                                                    }
+                                                    contactInfo.Address.AddDeliveryPoint(dp);
                                                 }
                                                 break;
                                             }
@@ -377,7 +360,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = pc.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i];
+                                                            string val = parts[i].Trim();
                                                             contactInfo.Address.AddPostalCode(val);
                                                         }
                                                     }
@@ -398,7 +381,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = countries.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i];
+                                                            string val = parts[i].Trim();
                                                             contactInfo.Address.AddCountry(val);
                                                         }
                                                     }
@@ -419,7 +402,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = email.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i];
+                                                            string val = parts[i].Trim();
                                                             contactInfo.Address.AddElectronicMailAddress(val);
                                                         }
                                                     }
