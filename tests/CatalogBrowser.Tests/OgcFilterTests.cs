@@ -1,0 +1,104 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Xml;
+using LANVARIO.Ogc.Filter;
+using LANVARIO.Ogc.Ows;
+using Xunit;
+
+namespace CatalogBrowser.Tests
+{
+    public class OgcFilterTests
+    {
+        private static XmlDocument WriteFilter(IFilter filter)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter w = XmlWriter.Create(text))
+            {
+                w.WriteStartElement("ogc", "Filter", "http://www.opengis.net/ogc");
+                FilterWriter.Write(filter, w);
+                w.WriteEndElement();
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text.ToString());
+            return doc;
+        }
+
+        private static XmlNamespaceManager Namespaces(XmlDocument doc)
+        {
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
+            ns.AddNamespace("gml", "http://www.opengis.net/gml");
+            return ns;
+        }
+
+        [Fact]
+        public void TextBoxAndDateSearchIsWrittenAsFilterEncoding()
+        {
+            IFilter text = Utilities.CreatePropertyIsLikeFilter("roads", null, null);
+            IFilter box = new WGS84BoundingBox(-10.5, 40, 5, 52.25).CreateBoundingBoxFilter(FilterType.BBOX);
+            IFilter date = new PropertyIsGreaterThanOrEqualTo(new PropertyName(null, "Modified"),
+                new Literal(Utilities.DateTimeAsIso8601(new DateTime(2010, 3, 5, 14, 7, 9))));
+
+            XmlDocument doc = WriteFilter(new And(new List<IFilter> { text, box, date }));
+            XmlNamespaceManager ns = Namespaces(doc);
+
+            XmlElement like = (XmlElement)doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:PropertyIsLike", ns);
+            Assert.Equal("*", like.GetAttribute("wildCard"));
+            Assert.Equal("AnyText", like.SelectSingleNode("ogc:PropertyName", ns).InnerText);
+            Assert.Equal("*roads*", like.SelectSingleNode("ogc:Literal", ns).InnerText);
+
+            XmlElement envelope = (XmlElement)doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:BBOX/gml:Envelope", ns);
+            Assert.Equal("ows:BoundingBox", doc.SelectSingleNode("//ogc:BBOX/ogc:PropertyName", ns).InnerText);
+            Assert.Equal("epsg:4326", envelope.GetAttribute("srsName"));
+            Assert.Equal("2", envelope.GetAttribute("srsDimension"));
+            Assert.Equal("-10.5 40", envelope.SelectSingleNode("gml:lowerCorner", ns).InnerText);
+            Assert.Equal("5 52.25", envelope.SelectSingleNode("gml:upperCorner", ns).InnerText);
+
+            XmlNode after = doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:PropertyIsGreaterThanOrEqualTo", ns);
+            Assert.Equal("Modified", after.SelectSingleNode("ogc:PropertyName", ns).InnerText);
+            Assert.Equal("2010-03-05T14:07:09", after.SelectSingleNode("ogc:Literal", ns).InnerText);
+        }
+
+        [Fact]
+        public void EqualityTellsOperatorsApart()
+        {
+            PropertyName pn = new PropertyName(null, "Depth");
+            Literal one = new Literal("1");
+            Assert.Equal(new PropertyIsLessThan(pn, one), new PropertyIsLessThan(pn, one));
+            Assert.NotEqual<IFilter>(new PropertyIsLessThan(pn, one), new PropertyIsGreaterThan(pn, one));
+            Assert.NotEqual<IFilter>(new Add(pn, one), new Sub(pn, one));
+
+            BoundingBox box = new BoundingBox(0, 0, 1, 1);
+            Assert.NotEqual<IFilter>(new Contains(pn, box), new Within(pn, box));
+            Assert.Equal<IFilter>(new Contains(pn, box), new Contains(pn, box));
+        }
+
+        [Fact]
+        public void SearchTextParserKeepsValuesAndSingleParts()
+        {
+            // A dangling operator leaves one part, which is returned alone.
+            PropertyIsLike roads = Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("roads AND ", null, null));
+            Assert.Equal("*roads*", roads.Literal.Value);
+            Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("x OR ", null, null));
+
+            // Only the first '=' separates the property from the value.
+            PropertyIsLike title = Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("Title=a=b", null, null));
+            Assert.Equal("Title", title.PropertyName.Name);
+            Assert.Equal("*a=b*", title.Literal.Value);
+
+            // Commas still give alternatives, and AND binds parts.
+            Assert.IsType<Or>(Utilities.CreatePropertyIsLikeFilter("Title=a,b", null, null));
+            Assert.IsType<And>(Utilities.CreatePropertyIsLikeFilter("a AND b", null, null));
+        }
+
+        [Fact]
+        public void IdentifierFilterComparesTheWholeIdentifier()
+        {
+            const string id = "http://127.0.0.1/r?id=5,6 AND 7";
+            PropertyIsEqualTo filter = Assert.IsType<PropertyIsEqualTo>(Utilities.CreatePropertyIsEqualToFilter(id, "Identifier", null));
+            Assert.Equal(new PropertyName(null, "Identifier"), filter.Expression1);
+            Assert.Equal(new Literal(id), filter.Expression2);
+        }
+    }
+}
