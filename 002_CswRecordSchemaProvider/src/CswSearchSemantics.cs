@@ -104,7 +104,7 @@ namespace CswRecordSchemaProvider
             // A field name's prefix must be mapped here to resolve. A new prefix used in a field
             // needs a matching entry.
             _namespaces.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
-            _namespaces.AddNamespace("dct", "http://purl.org/dc/terms");
+            _namespaces.AddNamespace("dct", "http://purl.org/dc/terms/");
         }
     }
 }

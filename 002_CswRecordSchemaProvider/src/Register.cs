@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using SchemaProviderDefinitions;
 using System.Windows.Data;
 using System.Xml;
+using System.Text.RegularExpressions;
 
 namespace CswRecordSchemaProvider
 {
@@ -29,7 +30,7 @@ namespace CswRecordSchemaProvider
     /// </summary>
     class CswSchemaViewerProvider : ISchemaViewerProvider
     {
-        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord)
+        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord, ISchemaInfo schemaInfo)
         {
             SchemaViewer record = new SchemaViewer();
             record.RawValue = xmlRecord;
@@ -100,12 +101,13 @@ namespace CswRecordSchemaProvider
 
                     sourceProvider.Document = doc;
 
-                    // Any other view name leaves UserControl null.
-                    if (viewName == "full")
+                    // View names come in any case (ElementSetType names); "standard" is the
+                    // summary view, and any other name gets the brief view.
+                    if (string.Equals(viewName, "full", StringComparison.OrdinalIgnoreCase))
                         record.UserControl = new CswRecord();
-                    else if (viewName == "summary")
+                    else if (string.Equals(viewName, "summary", StringComparison.OrdinalIgnoreCase) || string.Equals(viewName, "standard", StringComparison.OrdinalIgnoreCase))
                         record.UserControl = new CswSummary();
-                    else if (viewName == "brief")
+                    else
                         record.UserControl = new CswBrief();
 
                     record.UserControl.DataContext = sourceProvider;
@@ -119,64 +121,7 @@ namespace CswRecordSchemaProvider
                     else
                         record.IsEditable = false; // Don't support editing without an id
 
-                    bool haveBoundingBox = false;
-                    // A FormatException leaves BoundingBox unset but keeps the record and its ID.
-                    try
-                    {
-                        // Try to get the bounding box as well.
-                        {
-                            double west = 0;
-                            double south = 0;
-                            double east = 0;
-                            double north = 0;
-                            refNode = doc.DocumentElement.SelectSingleNode("//ows:BoundingBox/ows:LowerCorner", nsmgr);
-
-                            if (refNode != null)
-                            {
-                                // Puts a space before each minus sign, so coordinates written with
-                                // no gap still split. "10.5-20.25" becomes "10.5 -20.25", giving
-                                // 10.5 and -20.25. An exponent such as 1e-5 is split as well and
-                                // fails to parse.
-                                string bBox = refNode.InnerText.Replace("-", " -");
-                                // The last space splits X from Y. Stray spaces left on the X part
-                                // are allowed by NumberStyles.Float.
-                                int space = bBox.LastIndexOf(' ');
-                                if (space > -1)
-                                {
-                                    // Invariant culture so a decimal point parses the same on
-                                    // every machine locale.
-                                    west = System.Double.Parse(bBox.Substring(0, space), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
-                                    south = System.Double.Parse(bBox.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
-                                }
-                                haveBoundingBox = true;
-                            }
-
-                            refNode = doc.DocumentElement.SelectSingleNode("//ows:BoundingBox/ows:UpperCorner", nsmgr);
-                            if (refNode != null)
-                            {
-                                // Whether the box is set depends only on UpperCorner. A missing
-                                // LowerCorner leaves west and south at 0.
-                                haveBoundingBox = false;
-                                string bBox = refNode.InnerText.Replace("-", " -");
-                                int space = bBox.LastIndexOf(' ');
-
-                                if (space > -1)
-                                {
-                                    east = System.Double.Parse(bBox.Substring(0, space), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
-                                    north = System.Double.Parse(bBox.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
-                                }
-                                haveBoundingBox = true;
-                            }
-                            else
-                                haveBoundingBox = false;
-
-                            if (haveBoundingBox)
-                            {
-                                record.BoundingBox = new LANVARIO.Ogc.Ows.BoundingBox(west, south, east, north);
-                            }
-                        }
-                    }
-                    catch (FormatException) { }
+                    record.BoundingBox = ReadBoundingBox(doc, nsmgr);
                 }
             }
 
@@ -189,9 +134,72 @@ namespace CswRecordSchemaProvider
             return record;
         }
 
-        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord)
+        /// <summary>
+        /// Reads the record's ows:BoundingBox as west, south, east, north. Null unless both corners
+        /// are there and parse; a FormatException leaves the record without a box.
+        /// </summary>
+        private static LANVARIO.Ogc.Ows.BoundingBox ReadBoundingBox(XmlDocument doc, XmlNamespaceManager nsmgr)
+        {
+            bool haveLower = false;
+            bool haveUpper = false;
+            try
+            {
+                double west = 0;
+                double south = 0;
+                double east = 0;
+                double north = 0;
+                XmlNode refNode = doc.DocumentElement.SelectSingleNode("//ows:BoundingBox/ows:LowerCorner", nsmgr);
+
+                if (refNode != null)
+                {
+                    // Puts a space before each minus sign that follows a digit, so coordinates
+                    // written with no gap still split. "10.5-20.25" becomes "10.5 -20.25", giving
+                    // 10.5 and -20.25, while an exponent such as 1e-5 stays whole.
+                    string bBox = Regex.Replace(refNode.InnerText, @"(?<=[\d.])-", " -");
+                    // The last space splits X from Y. Stray spaces left on the X part
+                    // are allowed by NumberStyles.Float.
+                    int space = bBox.LastIndexOf(' ');
+                    if (space > -1)
+                    {
+                        // Invariant culture so a decimal point parses the same on
+                        // every machine locale.
+                        west = System.Double.Parse(bBox.Substring(0, space), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                        south = System.Double.Parse(bBox.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                        haveLower = true;
+                    }
+                }
+
+                refNode = doc.DocumentElement.SelectSingleNode("//ows:BoundingBox/ows:UpperCorner", nsmgr);
+                if (refNode != null)
+                {
+                    string bBox = Regex.Replace(refNode.InnerText, @"(?<=[\d.])-", " -");
+                    int space = bBox.LastIndexOf(' ');
+
+                    if (space > -1)
+                    {
+                        east = System.Double.Parse(bBox.Substring(0, space), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                        north = System.Double.Parse(bBox.Substring(space + 1), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture);
+                        haveUpper = true;
+                    }
+                }
+
+                if (haveLower && haveUpper)
+                {
+                    return new LANVARIO.Ogc.Ows.BoundingBox(west, south, east, north);
+                }
+            }
+            catch (FormatException) { }
+            return null;
+        }
+
+        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
         {
             return null;
+        }
+
+        public bool CanEditMetadataRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
+        {
+            return false;
         }
     }
 
@@ -202,7 +210,7 @@ namespace CswRecordSchemaProvider
     /// </summary>
     class dcMetadataSchemaViewerProvider : ISchemaViewerProvider
     {
-        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord)
+        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord, ISchemaInfo schemaInfo)
         {
             SchemaViewer record = new SchemaViewer();
             record.RawValue = xmlRecord;
@@ -265,11 +273,11 @@ namespace CswRecordSchemaProvider
 
                     sourceProvider.Document = doc;
 
-                    if (viewName == "full")
+                    if (string.Equals(viewName, "full", StringComparison.OrdinalIgnoreCase))
                         record.UserControl = new CswRecord();
-                    else if (viewName == "summary")
+                    else if (string.Equals(viewName, "summary", StringComparison.OrdinalIgnoreCase) || string.Equals(viewName, "standard", StringComparison.OrdinalIgnoreCase))
                         record.UserControl = new CswSummary();
-                    else if (viewName == "brief")
+                    else
                         record.UserControl = new CswBrief();
 
                     record.UserControl.DataContext = sourceProvider;
@@ -289,9 +297,14 @@ namespace CswRecordSchemaProvider
             return record;
         }
 
-        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord)
+        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
         {
             return null;
+        }
+
+        public bool CanEditMetadataRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
+        {
+            return false;
         }
     }
 

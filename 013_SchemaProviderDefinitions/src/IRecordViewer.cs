@@ -21,6 +21,7 @@ namespace SchemaProviderDefinitions
     string               OutputSchema  { get; }
     string               DetailOutputSchema { get; set; }
     string               ViewName      { get; }
+    ISchemaInfo          SchemaInfo    { get; set; }
 
     /// <summary>
     /// An enumerator, not a collection, so it can be walked forward only once and then needs a

@@ -8,11 +8,16 @@ namespace SchemaProviderDefinitions
         /// <summary>
         /// Returns a viewer for the given XML record and named view.
         /// </summary>
-        IRecordViewer GetViewerForRecord(string viewName, string xmlRecord);
+        IRecordViewer GetViewerForRecord(string viewName, string xmlRecord, ISchemaInfo schemaInfo);
     
         /// <summary>
         /// Builds an editor from an existing viewer instead of from raw XML.
         /// </summary>
-        IRecordViewer GetEditorForRecord(IRecordViewer inputRecord);
+        IRecordViewer GetEditorForRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo);
+
+        /// <summary>
+        /// Tells whether this provider would build an editor for the record.
+        /// </summary>
+        bool CanEditMetadataRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo);
     }
 }

@@ -46,7 +46,16 @@ namespace SchemaProviderDefinitions
     /// <summary>
     /// The search semantic for a date of a record that is not of the other temporal types.
     /// </summary>
-    Date
+    Date,
+
+    // Other spellings of the same semantics, used by the providers.
+    Keywords = Keyword,
+    Modified = ModifiedDate,
+    ModificationDate = ModifiedDate,
+    DocumentModifiedDate = ModifiedDate,
+    PublicationDate = PublishedDate,
+    GeneralDate = Date,
+    CreationDateOrDocumentModifiedDate = Date
   }
 
   /// <summary>

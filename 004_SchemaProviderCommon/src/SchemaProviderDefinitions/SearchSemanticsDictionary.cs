@@ -50,6 +50,7 @@ namespace SchemaProviderDefinitions
       public IEnumerator DateSearchSemantics()
       {
         SearchSemanticsDictionary tempDictionary = new SearchSemanticsDictionary();
+        tempDictionary.Clear();
 
         // The values of DateSearchSemantic are treated as SearchSemantic keys when iterated. The
         // lists are shared with this dictionary, not copied.
@@ -62,8 +63,8 @@ namespace SchemaProviderDefinitions
       public IEnumerator TextSearchSemantics()
       {
         SearchSemanticsDictionary tempDictionary = new SearchSemanticsDictionary();
-        // The new dictionary's constructor already created these keys, so Add throws
-        // ArgumentException on duplicate keys.
+        // The constructor pre-creates every key; only the text keys are kept.
+        tempDictionary.Clear();
         tempDictionary.Add(SearchSemantic.Title, this[SearchSemantic.Title]);
         tempDictionary.Add(SearchSemantic.Abstract, this[SearchSemantic.Abstract]);
         tempDictionary.Add(SearchSemantic.Keyword, this[SearchSemantic.Keyword]);
@@ -164,8 +165,7 @@ namespace SchemaProviderDefinitions
 
       public bool Remove(KeyValuePair<SearchSemantic, List<string>> item)
       {
-        // Removes the entry by key alone, even if the stored list differs from item.Value.
-        return (_dictionary.Remove(item.Key));
+        return (Contains(item) && _dictionary.Remove(item.Key));
       }
 
       public IEnumerator<KeyValuePair<SearchSemantic, List<string>>> GetEnumerator()
