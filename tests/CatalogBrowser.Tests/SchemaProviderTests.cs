@@ -181,5 +181,16 @@ namespace CatalogBrowser.Tests
             Assert.Null(ReadBoundingBox("10", "30 40"));
             Assert.Null(ReadBoundingBox("10 20", null));
         }
+
+        [Fact]
+        public void EditorQueryEscapesIdAndSchema()
+        {
+            var providers = new List<ISchemaViewerProvider>();
+            TeltaTroMangerSchemaProvider.Register.AddProviders(providers);
+            MethodInfo query = providers[0].GetType().GetMethod("EditorQuery", BindingFlags.NonPublic | BindingFlags.Static);
+
+            Assert.Equal("id=a%26b%20%231%2B2%25&outputSchema=http%3A%2F%2Fwww.isotc211.org%2F2005%2Fgmd&melsanex=true",
+                query.Invoke(null, new object[] { "a&b #1+2%", "http://www.isotc211.org/2005/gmd" }));
+        }
     }
 }

@@ -11,29 +11,29 @@ namespace TeltaTroMangerSchemaProvider
         /// <summary>
         /// This provider offers no read-only viewer, only an editor.
         /// </summary>
-        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord)
+        public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord, ISchemaInfo schemaInfo)
         {
             return null;
         }
 
         /// <summary>
-        /// Returns null unless the server exists, allows editing, has an edit URL and reports
+        /// False unless the server exists, allows editing, has an edit URL and reports
         /// extended capabilities.
         /// </summary>
-        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord)
+        public bool CanEditMetadataRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
         {
             if (inputRecord.CatalogServer == null)
             {
-                return null;
+                return false;
             }
             if (!inputRecord.CatalogServer.CanEdit)
             {
-                return null;
+                return false;
             }
 
             if (String.IsNullOrEmpty(inputRecord.CatalogServer.EditUrl))
             {
-                return null;
+                return false;
             }
 
             OGC_Service service = null;
@@ -45,14 +45,26 @@ namespace TeltaTroMangerSchemaProvider
                 service = new OGC_Service(inputRecord.CatalogServer.Url, timeouts);
                 if (service == null)
                 {
-                    return null;
+                    return false;
                 }
                 if (service.Capabilities.OperationsMetadata.LanvarioExtendedCapabilities == null)
                 {
-                    return null;
+                    return false;
                 }
             }
             catch
+            {
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Returns null unless CanEditMetadataRecord allows it.
+        /// </summary>
+        public IRecordViewer GetEditorForRecord(IRecordViewer inputRecord, ISchemaInfo schemaInfo)
+        {
+            if (!CanEditMetadataRecord(inputRecord, schemaInfo))
             {
                 return null;
             }
@@ -73,12 +85,18 @@ namespace TeltaTroMangerSchemaProvider
                 return null;
             }
             uc.SetUri(viewer.CatalogServer.EditUrl);
-            // The id and schema are inserted unencoded, for example
-            // "id=42&outputSchema=csw&melsanex=true".
-            string qstring = String.Format("id={0}&outputSchema={1}&melsanex=true",viewer.ID,viewer.OutputSchema);
-            uc.UrlQuery = qstring;
+            uc.UrlQuery = EditorQuery(viewer.ID, viewer.OutputSchema);
             viewer.UserControl = uc;
             return viewer;
+        }
+
+        /// <summary>
+        /// The editor page's query, with the id and schema escaped, for example
+        /// "id=42&amp;outputSchema=http%3A%2F%2Fwww.opengis.net%2Fcat%2Fcsw%2F2.0.2&amp;melsanex=true".
+        /// </summary>
+        private static string EditorQuery(string id, string outputSchema)
+        {
+            return String.Format("id={0}&outputSchema={1}&melsanex=true", Uri.EscapeDataString(id ?? ""), Uri.EscapeDataString(outputSchema ?? ""));
         }
     }
 }
