@@ -8,6 +8,8 @@ using Xunit;
 
 namespace CatalogBrowser.Tests
 {
+    using Utilities = LANVARIO.Ogc.Filter.Utilities;
+
     public class OgcFilterTests
     {
         private static XmlDocument WriteFilter(IFilter filter)
