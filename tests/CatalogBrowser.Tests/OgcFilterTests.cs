@@ -4,11 +4,12 @@ using System.IO;
 using System.Xml;
 using LANVARIO.Ogc.Filter;
 using LANVARIO.Ogc.Ows;
-using FilterUtilities = LANVARIO.Ogc.Filter.Utilities;
 using Xunit;
 
 namespace CatalogBrowser.Tests
 {
+    using Utilities = LANVARIO.Ogc.Filter.Utilities;
+
     public class OgcFilterTests
     {
         private static XmlDocument WriteFilter(IFilter filter)
@@ -36,10 +37,10 @@ namespace CatalogBrowser.Tests
         [Fact]
         public void TextBoxAndDateSearchIsWrittenAsFilterEncoding()
         {
-            IFilter text = FilterUtilities.CreatePropertyIsLikeFilter("roads", null, null);
+            IFilter text = Utilities.CreatePropertyIsLikeFilter("roads", null, null);
             IFilter box = new WGS84BoundingBox(-10.5, 40, 5, 52.25).CreateBoundingBoxFilter(FilterType.BBOX);
             IFilter date = new PropertyIsGreaterThanOrEqualTo(new PropertyName(null, "Modified"),
-                new Literal(FilterUtilities.DateTimeAsIso8601(new DateTime(2010, 3, 5, 14, 7, 9))));
+                new Literal(Utilities.DateTimeAsIso8601(new DateTime(2010, 3, 5, 14, 7, 9))));
 
             XmlDocument doc = WriteFilter(new And(new List<IFilter> { text, box, date }));
             XmlNamespaceManager ns = Namespaces(doc);
@@ -79,25 +80,25 @@ namespace CatalogBrowser.Tests
         public void SearchTextParserKeepsValuesAndSingleParts()
         {
             // A dangling operator leaves one part, which is returned alone.
-            PropertyIsLike roads = Assert.IsType<PropertyIsLike>(FilterUtilities.CreatePropertyIsLikeFilter("roads AND ", null, null));
+            PropertyIsLike roads = Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("roads AND ", null, null));
             Assert.Equal("*roads*", roads.Literal.Value);
-            Assert.IsType<PropertyIsLike>(FilterUtilities.CreatePropertyIsLikeFilter("x OR ", null, null));
+            Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("x OR ", null, null));
 
             // Only the first '=' separates the property from the value.
-            PropertyIsLike title = Assert.IsType<PropertyIsLike>(FilterUtilities.CreatePropertyIsLikeFilter("Title=a=b", null, null));
+            PropertyIsLike title = Assert.IsType<PropertyIsLike>(Utilities.CreatePropertyIsLikeFilter("Title=a=b", null, null));
             Assert.Equal("Title", title.PropertyName.Name);
             Assert.Equal("*a=b*", title.Literal.Value);
 
             // Commas still give alternatives, and AND binds parts.
-            Assert.IsType<Or>(FilterUtilities.CreatePropertyIsLikeFilter("Title=a,b", null, null));
-            Assert.IsType<And>(FilterUtilities.CreatePropertyIsLikeFilter("a AND b", null, null));
+            Assert.IsType<Or>(Utilities.CreatePropertyIsLikeFilter("Title=a,b", null, null));
+            Assert.IsType<And>(Utilities.CreatePropertyIsLikeFilter("a AND b", null, null));
         }
 
         [Fact]
         public void IdentifierFilterComparesTheWholeIdentifier()
         {
             const string id = "http://127.0.0.1/r?id=5,6 AND 7";
-            PropertyIsEqualTo filter = Assert.IsType<PropertyIsEqualTo>(FilterUtilities.CreatePropertyIsEqualToFilter(id, "Identifier", null));
+            PropertyIsEqualTo filter = Assert.IsType<PropertyIsEqualTo>(Utilities.CreatePropertyIsEqualToFilter(id, "Identifier", null));
             Assert.Equal(new PropertyName(null, "Identifier"), filter.Expression1);
             Assert.Equal(new Literal(id), filter.Expression2);
         }
