@@ -174,12 +174,10 @@ namespace TeltaTro.MelsaNex.Mws
 
         xmlReader.MoveToElement();
 
-        xmlReader.ReadStartElement();
         if (xmlReader.IsStartElement("Query", MwsConstants.MapBasicWebNamespace))
         {
           m_MISQLQuery = xmlReader.ReadElementString("Query", MwsConstants.MapBasicWebNamespace);
         }
-        xmlReader.ReadEndElement();
       }
 
       xmlReader.ReadEndElement();

@@ -131,7 +131,7 @@ namespace TeltaTro.MelsaNex.Mws
                         addLayer.AppendLine();
                     }
 
-                    else if (reader.Visibility.IsSetRange)
+                    else if (reader.Visibility.IsSetRange && reader.Visibility.IsEnabled)
                     {
                         addLayer.AppendFormat("Layer {0} ", reader.LayerId);
                         reader.Visibility.generateZoomCommand(addLayer);

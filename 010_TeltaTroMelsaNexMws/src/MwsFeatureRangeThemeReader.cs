@@ -206,13 +206,13 @@ namespace TeltaTro.MelsaNex.Mws
 
             if (xmlReader.IsStartElement() && "RangeThemeBinValueConstraints".Equals(xmlReader.Name))
             {
-                xmlReader.ReadStartElement("RangeThemeBinValueConstraints", MwsConstants.MWSSCHEMA);
-                
                 string v = xmlReader.GetAttribute("allowEmptyRanges");
                 if (v != null)
                 {
                     m_allowEmptyRanges = bool.Parse(v);
                 }
+
+                xmlReader.ReadStartElement("RangeThemeBinValueConstraints", MwsConstants.MWSSCHEMA);
                 
                 // Both elements are read by name and are required here. ReadElementString throws
                 // if either is missing or out of order.

@@ -50,11 +50,11 @@ namespace TeltaTro.MelsaNex.Mws
 
             while (xmlReader.IsStartElement())
             {
-                if ("LegendList".Equals(xmlReader.Name))
+                if ("LegendList".Equals(xmlReader.Name) && !xmlReader.IsEmptyElement)
                 {
                     xmlReader.ReadStartElement("LegendList", "http://www.teltatro.com/mxp");
                     // Only the first child of LegendList is read; any later legend entries are
-                    // passed over by the Skip below.
+                    // passed over by the Skip loop below.
                     if (xmlReader.IsStartElement())
                     {
                         if ("ObjectThemeLegend".Equals(xmlReader.Name) || "ModifierThemeLegend".Equals(xmlReader.Name))
@@ -93,10 +93,11 @@ namespace TeltaTro.MelsaNex.Mws
                             }
                             // MoveToAttribute leaves the reader on an attribute node, so it must
                             // return to the element before ReadStartElement can consume the start
-                            // tag.
+                            // tag. A self-closing legend is consumed whole and has no end tag.
                             xmlReader.MoveToElement();
+                            bool isEmpty = xmlReader.IsEmptyElement;
                             xmlReader.ReadStartElement();
-                            while (xmlReader.IsStartElement())
+                            while (!isEmpty && xmlReader.IsStartElement())
                             {
                                 if ("LegendTitle".Equals(xmlReader.Name))
                                 {
@@ -141,13 +142,15 @@ namespace TeltaTro.MelsaNex.Mws
                                 else if ("LegendRowStyle".Equals(xmlReader.Name))
                                 {
                                     xmlReader.ReadStartElement("LegendRowStyle", "http://www.teltatro.com/mxp");
-                                    // Only a leading FontStyle child is read; any other child left
-                                    // in place makes the ReadEndElement below throw.
-                                    if (xmlReader.IsStartElement())
+                                    while (xmlReader.IsStartElement())
                                     {
                                         if ("FontStyle".Equals(xmlReader.Name))
                                         {
                                             m_RowFontStyle = new MwsFontStyle(xmlReader);
+                                        }
+                                        else
+                                        {
+                                            xmlReader.Skip();
                                         }
                                     }
                                     xmlReader.ReadEndElement();
@@ -155,19 +158,12 @@ namespace TeltaTro.MelsaNex.Mws
                                 else if ("LegendFrameLocation".Equals(xmlReader.Name))
                                 {
                                     xmlReader.ReadStartElement("LegendFrameLocation", "http://www.teltatro.com/mxp");
-                                    // Only a leading Offset child is handled; any other first
-                                    // child leaves the reader mid-element when ReadEndElement
-                                    // runs.
-                                    if (xmlReader.IsStartElement())
+                                    while (xmlReader.IsStartElement())
                                     {
                                         if ("Offset".Equals(xmlReader.Name))
                                         {
-                                            xmlReader.ReadStartElement("Offset", "http://www.teltatro.com/mxp");
-                                            // The start tag of Offset has already been consumed,
-                                            // so GetAttribute here reads from whatever node
-                                            // follows rather than from Offset; m_Location_UOM can
-                                            // come back null.
                                             m_Location_UOM = xmlReader.GetAttribute("uom");
+                                            xmlReader.ReadStartElement("Offset", "http://www.teltatro.com/mxp");
                                             while (xmlReader.IsStartElement())
                                             {
                                                 if ("XOffset".Equals(xmlReader.Name))
@@ -185,6 +181,10 @@ namespace TeltaTro.MelsaNex.Mws
                                             }
                                             xmlReader.ReadEndElement();
                                         }
+                                        else
+                                        {
+                                            xmlReader.Skip();
+                                        }
                                     }
                                     xmlReader.ReadEndElement();
                                 }
@@ -193,52 +193,47 @@ namespace TeltaTro.MelsaNex.Mws
                                     xmlReader.Skip();
                                 }
                             }
-                            xmlReader.ReadEndElement();
+                            if (!isEmpty)
+                            {
+                                xmlReader.ReadEndElement();
+                            }
                         }
                     }
-                    // Skip here, not ReadEndElement, so the reader advances past the whole
-                    // LegendList element whether or not a recognised legend child was consumed
-                    // above.
-                    xmlReader.Skip();
+                    while (xmlReader.IsStartElement())
+                    {
+                        xmlReader.Skip();
+                    }
+                    xmlReader.ReadEndElement();
                 }
                 else if ("LegendLayout".Equals(xmlReader.Name))
                 {
                     xmlReader.ReadStartElement("LegendLayout", "http://www.teltatro.com/mxp");
-                    // Spacing is looked for only when LegendFrameSpacing is the first child of
-                    // LegendLayout; if another element comes first, the whole layout block is
-                    // closed without being read.
-                    if ("LegendFrameSpacing".Equals(xmlReader.Name))
+                    while (xmlReader.IsStartElement())
                     {
-                        while (xmlReader.IsStartElement())
+                        if ("LegendFrameSpacing".Equals(xmlReader.Name))
                         {
-                            if ("LegendFrameSpacing".Equals(xmlReader.Name))
+                            m_Layout_UOM = xmlReader.GetAttribute("uom");
+                            xmlReader.ReadStartElement("LegendFrameSpacing", "http://www.teltatro.com/mxp");
+                            while (xmlReader.IsStartElement())
                             {
-                                xmlReader.ReadStartElement("LegendFrameSpacing", "http://www.teltatro.com/mxp");
-                                // As with Offset, the reader has already moved past the
-                                // LegendFrameSpacing start tag before this attribute is read, so
-                                // m_Layout_UOM can come back null.
-                                m_Layout_UOM = xmlReader.GetAttribute("uom");
-                                while (xmlReader.IsStartElement())
+                                if ("VerticalSpacing".Equals(xmlReader.Name))
                                 {
-                                    if ("VerticalSpacing".Equals(xmlReader.Name))
-                                    {
-                                        m_VertSpacing = xmlReader.ReadElementString();
-                                    }
-                                    else if ("HorizontalSpacing".Equals(xmlReader.Name))
-                                    {
-                                        m_HorSpacing = xmlReader.ReadElementString();
-                                    }
-                                    else
-                                    {
-                                        xmlReader.Skip();
-                                    }
+                                    m_VertSpacing = xmlReader.ReadElementString();
                                 }
-                                xmlReader.ReadEndElement();
+                                else if ("HorizontalSpacing".Equals(xmlReader.Name))
+                                {
+                                    m_HorSpacing = xmlReader.ReadElementString();
+                                }
+                                else
+                                {
+                                    xmlReader.Skip();
+                                }
                             }
-                            else
-                            {
-                                xmlReader.Skip();
-                            }
+                            xmlReader.ReadEndElement();
+                        }
+                        else
+                        {
+                            xmlReader.Skip();
                         }
                     }
                     xmlReader.ReadEndElement();
@@ -327,7 +322,7 @@ namespace TeltaTro.MelsaNex.Mws
             mapLayer.generateMapbasicForLegendRowInfo(addLegend);
             // Creating the frame is appended to the same command text, so the caller receives the
             // legend setup and the frame creation together.
-            addLegend.Append(" Create Cartographic Legend Frame From Layer " + mapLayer.LayerId);
+            addLegend.AppendLine(" Create Cartographic Legend Frame From Layer " + mapLayer.LayerId);
             return true;
         }
 

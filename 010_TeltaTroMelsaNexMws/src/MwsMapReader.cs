@@ -155,7 +155,7 @@ namespace TeltaTro.MelsaNex.Mws
                 {
                     sb.Append(",");
                 }
-                sb.Append(layer.Name);
+                sb.Append(m_parentWKS.getDsNameById(layer.DataSource));
 
                 bFirstLayer = false;
             }
@@ -204,7 +204,8 @@ namespace TeltaTro.MelsaNex.Mws
                 {
                     if (flayer.DataSource.Equals(m_objectThemeList[i].DataSource))
                     {
-                        flayer.m_featureThemeList.Insert(0, m_objectThemeList[i]);
+                        if (!flayer.m_featureThemeList.Contains(m_objectThemeList[i]))
+                            flayer.m_featureThemeList.Insert(0, m_objectThemeList[i]);
                         break;
                     }
                 }

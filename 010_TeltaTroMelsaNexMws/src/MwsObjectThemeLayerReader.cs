@@ -132,8 +132,7 @@ namespace TeltaTro.MelsaNex.Mws
             protected void readAlignment(XmlReader xmlReader)
             {
                 xmlReader.ReadStartElement();
-                // Only the two alignment children are handled. Any other child element is not
-                // consumed, so the loop would not advance past it.
+                // Only the two alignment children are handled; any other child is skipped.
                 while (xmlReader.IsStartElement())
                 {
                     if (xmlReader.IsStartElement("HorizontalAlignment", "http://www.teltatro.com/mxp"))
@@ -159,6 +158,10 @@ namespace TeltaTro.MelsaNex.Mws
                         {
                             m_verticalAlignment = "Below";
                         }
+                    }
+                    else
+                    {
+                        xmlReader.Skip();
                     }
                 }
                 xmlReader.ReadEndElement();	
@@ -382,9 +385,8 @@ namespace TeltaTro.MelsaNex.Mws
                 }
                 sb.AppendFormat(" Position {0} {1} ", m_horizontalAlignment, m_verticalAlignment);
 
-                // The length of " Style " is 7. A length over 5 is therefore always true here, so
-                // the Style clause is appended even when no definition supplied a brush.
-                if (styleString.Length > 5)
+                // The Style clause is appended only when some definition supplied a brush.
+                if (styleString.ToString().TrimEnd(',') != " Style ")
                 {
                     sb.Append(styleString);
                 }
@@ -597,7 +599,7 @@ namespace TeltaTro.MelsaNex.Mws
                 }
                 sb.AppendFormat(" Position {0} {1} ", m_horizontalAlignment, m_verticalAlignment);
 
-                if (styleString.Length > 5)
+                if (styleString.ToString().TrimEnd(',') != " Style ")
                 {
                     sb.Append(styleString);
                 }
@@ -688,9 +690,7 @@ namespace TeltaTro.MelsaNex.Mws
                                         rowVisible[i - 1] = false;
                                     }
                                 }
-                                // Read, not Skip. This advances one node and assumes each override
-                                // is an empty element.
-                                xmlReader.Read();
+                                xmlReader.Skip();
                             }
                             else
                             {
@@ -1035,12 +1035,18 @@ namespace TeltaTro.MelsaNex.Mws
                     m_visible = Convert.ToBoolean(xmlReader.GetAttribute("visible"));
                 }
                 xmlReader.ReadStartElement("BarFrame", "http://www.teltatro.com/mxp");
-                // Only an AreaStyle that comes first is read. Any other child would leave
-                // ReadEndElement facing a start tag.
-                if (xmlReader.IsStartElement("AreaStyle", "http://www.teltatro.com/mxp"))
+                // Only the AreaStyle child is read; any other child is skipped.
+                while (xmlReader.IsStartElement())
                 {
-                    m_frameStyle = new MwsAreaStyle(xmlReader);
-                }                
+                    if (xmlReader.IsStartElement("AreaStyle", "http://www.teltatro.com/mxp"))
+                    {
+                        m_frameStyle = new MwsAreaStyle(xmlReader);
+                    }
+                    else
+                    {
+                        xmlReader.Skip();
+                    }
+                }
                 xmlReader.ReadEndElement();
             }
             #endregion

@@ -44,10 +44,11 @@ namespace TeltaTro.MelsaNex.Mws
         /// <param name="xmlReader">XML string</param>
         private void readXml(XmlReader xmlReader)
         {
-            // The reader must be positioned on the PointStyle start tag in MwsParser.NS; this
+            int depth = xmlReader.Depth;
+            // The reader must be positioned on the PointStyle start tag in MwsConstants.MWSSCHEMA; this
             // consumes it so the child (FontSymbol or Bitmap) becomes current, and throws an
             // XmlException otherwise.
-            xmlReader.ReadStartElement("PointStyle", MwsParser.NS);
+            xmlReader.ReadStartElement("PointStyle", MwsConstants.MWSSCHEMA);
 
             // Only one symbol child is read: a FontSymbol or a Bitmap. If neither is present,
             // every field stays empty and generateMapbasic falls through to the font-symbol branch
@@ -142,16 +143,14 @@ namespace TeltaTro.MelsaNex.Mws
 
                 // Consumes the Bitmap start tag. If Bitmap is an empty element, this also consumes
                 // it completely, and no Skip is needed afterwards.
-                xmlReader.ReadStartElement("Bitmap", MwsParser.NS);
+                xmlReader.ReadStartElement("Bitmap", MwsConstants.MWSSCHEMA);
 
                 // read ColorAdjustmentSet
-                bool haveSet = false;
                 // The first ColorAdjustment supplies the foreground colour and the second the
                 // background colour; their order in the file decides which is which.
                 if (xmlReader.IsStartElement() && "ColorAdjustmentSet".Equals(xmlReader.Name))
                 {
-                    haveSet = true;
-                    xmlReader.ReadStartElement("ColorAdjustmentSet", MwsParser.NS);
+                    xmlReader.ReadStartElement("ColorAdjustmentSet", MwsConstants.MWSSCHEMA);
 
                     // ColorAdjustment 1
                     if (xmlReader.IsStartElement() && "ColorAdjustment".Equals(xmlReader.Name))
@@ -177,22 +176,16 @@ namespace TeltaTro.MelsaNex.Mws
                         xmlReader.Skip();
                     }
 
-                    // skip the ColorAdjustmentSet
-                    xmlReader.Skip();
-                }
-
-                // When a ColorAdjustmentSet was read, the reader is still inside Bitmap, so this
-                // Skip steps past the rest of Bitmap and its end tag. Without a set, any other
-                // Bitmap child is left for ReadEndElement to reject.
-                if (haveSet)
-                {
-                    xmlReader.Skip(); // bitmap
                 }
             }
 
-            // Requires the reader to be on the PointStyle end tag; unread content at this point
-            // makes ReadEndElement throw.
-            xmlReader.ReadEndElement(); // ReadEndElement("PointStyle", MwsParser.NS)
+            // Reads past whatever is left of the symbol child, at any depth, up to the PointStyle
+            // end tag.
+            while (xmlReader.Depth > depth)
+            {
+                xmlReader.Read();
+            }
+            xmlReader.ReadEndElement(); // ReadEndElement("PointStyle", MwsConstants.MWSSCHEMA)
         }
 
         /// <summary>
@@ -255,14 +248,18 @@ namespace TeltaTro.MelsaNex.Mws
                 if (m_background_color.Length > 0)
                     flags |= (uint)1;   // transparent background color
 
+                if (m_foreground_color.StartsWith(MwsAbstractStyle.RgbStr))
+                {
+                    color = ConvertRGBToNumber(m_foreground_color);
+                    flags |= (uint)2;   // apply the foreground color
+                }
+
                 symbolStyleStr.Append("Symbol (");
                 symbolStyleStr.Append(QuoteString(m_bitmap_uri));   // point symbol type (custom image)
                 symbolStyleStr.Append(",");
                 symbolStyleStr.Append(color);
                 symbolStyleStr.Append(",");
-                // Unlike the branch above, size is appended with the current culture's default
-                // formatting rather than DoubleToMBString.
-                symbolStyleStr.Append(size);
+                symbolStyleStr.Append(MapBasicFormatter.DoubleToMBString(size));
                 symbolStyleStr.Append(",");
                 symbolStyleStr.Append(flags);
                 symbolStyleStr.Append(")");
@@ -298,9 +295,7 @@ namespace TeltaTro.MelsaNex.Mws
                 symbolStyleStr.Append(",");
                 symbolStyleStr.Append(color);    // symbol color, black if not found
                 symbolStyleStr.Append(",");
-                // Size is appended with the current culture's default formatting, unlike the
-                // compatible-family branch, which uses DoubleToMBString.
-                symbolStyleStr.Append(size);    // point size
+                symbolStyleStr.Append(MapBasicFormatter.DoubleToMBString(size));    // point size
                 symbolStyleStr.Append(",");
                 symbolStyleStr.Append(QuoteString(m_family));   // font family
                 symbolStyleStr.Append(",");
@@ -358,9 +353,7 @@ namespace TeltaTro.MelsaNex.Mws
                     }
                 }
 
-                // Converted with the current culture, so a fractional size may use a comma as the
-                // decimal separator.
-                return System.Convert.ToString(size);
+                return MapBasicFormatter.DoubleToMBString(size);
             }
         }
     }
@@ -438,10 +431,10 @@ namespace TeltaTro.MelsaNex.Mws
                 m_linejoin = xmlReader.GetAttribute("linejoin");
             }
 
-            // The LineStyle element must have an end tag. On a self-closing LineStyle,
-            // ReadEndElement below would fail, because ReadStartElement has already consumed the
-            // whole element.
-            xmlReader.ReadStartElement("LineStyle", MwsParser.NS);
+            // A self-closing LineStyle is consumed whole by ReadStartElement and has no end tag.
+            xmlReader.MoveToElement();
+            bool isEmpty = xmlReader.IsEmptyElement;
+            xmlReader.ReadStartElement("LineStyle", MwsConstants.MWSSCHEMA);
 
             if (xmlReader.IsStartElement() && "Pen".Equals(xmlReader.Name))
             {
@@ -450,7 +443,10 @@ namespace TeltaTro.MelsaNex.Mws
                 m_pen = xmlReader.ReadElementString();
             }
 
-            xmlReader.ReadEndElement();  // ReadEndElement("LineStyle"
+            if (!isEmpty)
+            {
+                xmlReader.ReadEndElement();  // ReadEndElement("LineStyle"
+            }
         }
 
         internal override bool generateMapbasic(StringBuilder sb)
@@ -501,8 +497,8 @@ namespace TeltaTro.MelsaNex.Mws
     internal class MwsAreaStyle : MwsAbstractStyle
     {
         /// <summary>
-        /// Stays null when AreaStyle has no leading LineStyle child. generateMapbasic and Pen()
-        /// then throw NullReferenceException.
+        /// Stays null when AreaStyle has no leading LineStyle child; generateMapbasic then writes
+        /// the brush alone, and Pen() returns "".
         /// </summary>
         private MwsLineStyle m_PenStyle;
 
@@ -530,10 +526,8 @@ namespace TeltaTro.MelsaNex.Mws
         /// <param name="xmlReader">XML string</param>
         private void readXml(XmlReader xmlReader)
         {
-            // Records whether Defs was read, because in that case the reader is still inside
-            // Interior and must skip its remainder.
-            bool haveSet = false;
-            xmlReader.ReadStartElement("AreaStyle", MwsParser.NS);
+            int depth = xmlReader.Depth;
+            xmlReader.ReadStartElement("AreaStyle", MwsConstants.MWSSCHEMA);
 
             // read LineStyle
             if (xmlReader.IsStartElement() && "LineStyle".Equals(xmlReader.Name))
@@ -558,13 +552,12 @@ namespace TeltaTro.MelsaNex.Mws
                     m_fill_opacity = xmlReader.GetAttribute("fill-opacity");
                 }
 
-                xmlReader.ReadStartElement("Interior", MwsParser.NS);
+                xmlReader.ReadStartElement("Interior", MwsConstants.MWSSCHEMA);
 
                 // Read "Defs" node
                 if (xmlReader.IsStartElement() && "Defs".Equals(xmlReader.Name))
                 {
-                    haveSet = true;
-                    xmlReader.ReadStartElement("Defs", MwsParser.NS);
+                    xmlReader.ReadStartElement("Defs", MwsConstants.MWSSCHEMA);
 
                     // read Pattern
                     if (xmlReader.IsStartElement() && "Pattern".Equals(xmlReader.Name))
@@ -574,7 +567,7 @@ namespace TeltaTro.MelsaNex.Mws
                             m_pattern_id = xmlReader.GetAttribute("id");
                         }
 
-                        xmlReader.ReadStartElement("Pattern", MwsParser.NS);
+                        xmlReader.ReadStartElement("Pattern", MwsConstants.MWSSCHEMA);
 
                         // read bitmap
                         if (xmlReader.IsStartElement() && "Bitmap".Equals(xmlReader.Name))
@@ -584,7 +577,7 @@ namespace TeltaTro.MelsaNex.Mws
                                 m_bitmap_uri = xmlReader.GetAttribute("uri");
                             }
 
-                            xmlReader.ReadStartElement("Bitmap", MwsParser.NS);
+                            xmlReader.ReadStartElement("Bitmap", MwsConstants.MWSSCHEMA);
 
                             // read inner ColorAdjustmentSet
                             if (xmlReader.IsStartElement() && "ColorAdjustmentSet".Equals(xmlReader.Name))
@@ -592,7 +585,7 @@ namespace TeltaTro.MelsaNex.Mws
                                 // As with point bitmaps, the first ColorAdjustment gives the
                                 // foreground colour and the second gives the background colour and
                                 // its opacity.
-                                xmlReader.ReadStartElement("ColorAdjustmentSet", MwsParser.NS);
+                                xmlReader.ReadStartElement("ColorAdjustmentSet", MwsConstants.MWSSCHEMA);
 
                                 // ColorAdjustment 1
                                 if (xmlReader.IsStartElement() && "ColorAdjustment".Equals(xmlReader.Name))
@@ -622,41 +615,28 @@ namespace TeltaTro.MelsaNex.Mws
                                     // skip "ColorMatrixAdjustment" and "GammaAdjustment"
                                     xmlReader.Skip();
                                 }
-
-                                // skip the ColorAdjustmentSet
-                                xmlReader.Skip();
                             }
-
-                            // skip the bitmap
-                            xmlReader.Skip();
                         }
-
-                        // skip the Pattern
-                        xmlReader.Skip();
                     }
-
-                    // skip "Defs"
-                    xmlReader.Skip();
-                }
-
-                // Without a Defs child, the reader is left inside Interior. Any other child would
-                // then reach ReadEndElement and make it fail.
-                if (haveSet)
-                {
-                    xmlReader.Skip();  // skip the Interior
                 }
             }
-            
-            
-            // Requires the reader to be on the AreaStyle end tag.
+
+            // Reads past whatever is left of Interior, at any depth, up to the AreaStyle end tag.
+            while (xmlReader.Depth > depth)
+            {
+                xmlReader.Read();
+            }
             xmlReader.ReadEndElement();  // ReadEndElement("AreaStyle")
         }
 
         internal override bool generateMapbasic(StringBuilder sb)
         {
             // Pen output is separated from the brush output by a single space.
-            m_PenStyle.generateMapbasic(sb);
-            sb.Append(" ");
+            if (m_PenStyle != null)
+            {
+                m_PenStyle.generateMapbasic(sb);
+                sb.Append(" ");
+            }
             generateMapbasicBrushOnly(sb);
 
             return true;
@@ -716,7 +696,10 @@ namespace TeltaTro.MelsaNex.Mws
         internal string Pen()
         {
             StringBuilder sb = new StringBuilder();
-            m_PenStyle.generateMapbasic(sb);
+            if (m_PenStyle != null)
+            {
+                m_PenStyle.generateMapbasic(sb);
+            }
             return sb.ToString();
         }
 
@@ -867,9 +850,8 @@ namespace TeltaTro.MelsaNex.Mws
 
             if (m_size_unit.Equals("teltatro:length pt") && m_size.Length > 0)
             {
-                // short.Parse needs an integer string. For example, "9.5" throws FormatException,
-                // and values above 32767 throw OverflowException.
-                size = short.Parse(m_size);
+                // A fractional size such as "9.5" is rounded to whole points.
+                size = (short)Math.Round(XmlFormatter.XmlStringToDouble(m_size));
             }
 
             if (m_stroke.StartsWith(MwsAbstractStyle.RgbStr))
@@ -1095,11 +1077,11 @@ namespace TeltaTro.MelsaNex.Mws
         {
             string grayscale = "off";
 
-            // Unlike the raster style, there are no defaults here; each value is converted even
-            // when its attribute was missing.
-            Double contrast = XmlFormatter.XmlStringToDouble(m_contrast) * 100;
-            Double brightness = XmlFormatter.XmlStringToDouble(m_brightness) * 100;
-            Double alpha = XmlFormatter.XmlStringToDouble(m_opacity) * 255;
+            // As for the raster style, a missing attribute gives contrast and brightness 50 and
+            // alpha 0.
+            Double contrast = m_contrast.Length > 0 ? XmlFormatter.XmlStringToDouble(m_contrast) * 100 : 50;
+            Double brightness = m_brightness.Length > 0 ? XmlFormatter.XmlStringToDouble(m_brightness) * 100 : 50;
+            Double alpha = m_opacity.Length > 0 ? XmlFormatter.XmlStringToDouble(m_opacity) * 255 : 0;
 
             if (m_grayscale.Equals("true"))
                 grayscale = "on";  
@@ -1140,13 +1122,19 @@ namespace TeltaTro.MelsaNex.Mws
         /// <param name="xmlReader">XmlReader</param>
         private void readXml(XmlReader xmlReader)
         {
-            // The FontStyle must be the first child; anything else is left for ReadEndElement,
-            // which then fails.
-            xmlReader.ReadStartElement("TeltatroTextObjectStyle", MwsParser.NS);
+            // The FontStyle child is read; any other child is skipped.
+            xmlReader.ReadStartElement("TeltatroTextObjectStyle", MwsConstants.MWSSCHEMA);
 
-            if (xmlReader.IsStartElement() && "FontStyle".Equals(xmlReader.Name))
+            while (xmlReader.IsStartElement())
             {
-                m_FontStyle = new MwsFontStyle(xmlReader);
+                if ("FontStyle".Equals(xmlReader.Name))
+                {
+                    m_FontStyle = new MwsFontStyle(xmlReader);
+                }
+                else
+                {
+                    xmlReader.Skip();
+                }
             }
 
             xmlReader.ReadEndElement();  // ReadEndElement("TeltatroTextObjectStyle")
@@ -1183,7 +1171,7 @@ namespace TeltaTro.MelsaNex.Mws
         /// <param name="xmlReader">XML  string</param>
         private void readXml(XmlReader xmlReader)
         {
-            xmlReader.ReadStartElement("CompositeStyle", MwsParser.NS);
+            xmlReader.ReadStartElement("CompositeStyle", MwsConstants.MWSSCHEMA);
 
             // Child styles are kept in file order and written in that order. Unknown children are
             // skipped, so they neither stop the loop nor produce output.

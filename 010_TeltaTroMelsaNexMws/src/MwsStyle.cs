@@ -55,6 +55,10 @@ namespace TeltaTro.MelsaNex.Mws
             {
                 m_sList.Add(new MwsAreaStyle(xmlReader));
             }
+            else if ("FontStyle".Equals(xmlReader.Name))
+            {
+                m_sList.Add(new MwsFontStyle(xmlReader));
+            }
             else if ("TeltatroTextObjectStyle".Equals(xmlReader.Name))
             {
                 m_sList.Add(new MwsTextObjectStyle(xmlReader));

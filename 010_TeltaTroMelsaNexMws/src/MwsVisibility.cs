@@ -86,8 +86,8 @@ namespace TeltaTro.MelsaNex.Mws
         internal bool generateZoomCommand(StringBuilder zoomStr)
         {
             zoomStr.AppendFormat("Zoom ({0}, {1}) Units \"{2}\"",
-                                 MinRange,
-                                 MaxRange,
+                                 MapBasicFormatter.DoubleToMBString(MinRange),
+                                 MapBasicFormatter.DoubleToMBString(MaxRange),
                                  Uom);
             return true;
         }

@@ -18,10 +18,6 @@ namespace TeltaTro.MelsaNex.Mws
         /// </summary>
         private readonly IDictionary<string, MwsDataSourceReader> m_dsList = new Dictionary<string, MwsDataSourceReader>();
         private readonly List<MwsMapReader> m_mapList = new List<MwsMapReader>();
-        /// <summary>
-        /// Commands accumulate across calls, so calling generateMapbasic twice appends a second
-        /// full set.
-        /// </summary>
         private readonly List<string> m_cmdList = new List<string>();
         private readonly string m_mwsFilename;
 
@@ -70,7 +66,7 @@ namespace TeltaTro.MelsaNex.Mws
             {
                 // FileMode.Open throws if the file does not exist; the general catch turns that
                 // into ErrorMessage and a false result.
-                using (Stream fs = new FileStream(m_mwsFilename, FileMode.Open))
+                using (Stream fs = new FileStream(m_mwsFilename, FileMode.Open, FileAccess.Read, FileShare.Read))
                 {
                     XmlReaderSettings settings;
 
@@ -231,6 +227,7 @@ namespace TeltaTro.MelsaNex.Mws
         public List<string> generateMapbasic()
         {
             StringBuilder sb = new StringBuilder();
+            m_cmdList.Clear();
 
             // All data source commands come before any map commands, so tables are opened before
             // the map windows that use them. Each data source gives one entry, and the builder is
