@@ -153,27 +153,21 @@ namespace MimdSchemaProvider
         }
 
         /// <summary>
-        /// Finds the item by the text in its sibling TextBox. With duplicate values, the item
-        /// GetItem returns may be a different one from the row that was clicked.
+        /// Removes the item of the clicked row, which is the button's DataContext in the item
+        /// template, so the right one goes even when values repeat.
         /// </summary>
         private void DeleteStringObject(object sender, RoutedEventArgs e)
         {
             if (_mimdSchema != null)
             {
                 Button button = sender as Button;
-                string text = GetTextBoxValue(sender, e); ;
-                if (text != null)
+                if (button.Name == "DeleteKeyword")
                 {
-                    if (button.Name == "DeleteKeyword")
-                    {
-                        StringObject keyword = _mimdSchema.Keywords.GetItem(text);
-                        _mimdSchema.Keywords.Remove(keyword);
-                    }
-                    else if (button.Name == "DeleteCategory")
-                    {
-                        StringObject category = _mimdSchema.Categories.GetItem(text);
-                        _mimdSchema.Categories.Remove(category);
-                    }
+                    _mimdSchema.Keywords.Remove(button.DataContext as StringObject);
+                }
+                else if (button.Name == "DeleteCategory")
+                {
+                    _mimdSchema.Categories.Remove(button.DataContext as StringObject);
                 }
             }
         }

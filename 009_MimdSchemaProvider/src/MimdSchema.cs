@@ -59,8 +59,18 @@ namespace MimdSchemaProvider
             //Event Handler Setup
             CoordinateSystem.RecordChanged += OnRecordChanged;
             BoundingBox.RecordChanged += OnRecordChanged;
-            Keywords.CollectionChangedEvent += OnRecordChanged;
-            Categories.CollectionChangedEvent += OnRecordChanged;
+            Keywords.CollectionChangedEvent += OnStringObjectsChanged;
+            Categories.CollectionChangedEvent += OnStringObjectsChanged;
+        }
+
+        /// <summary>
+        /// An added, changed or deleted keyword or category makes the record dirty. A deleted
+        /// entry leaves no dirty item behind, so the record itself carries the flag.
+        /// </summary>
+        private void OnStringObjectsChanged(object sender, EventArgs e)
+        {
+            base.IsDirty = true;
+            OnRecordChanged(sender, e);
         }
 
         /// <summary>
@@ -180,10 +190,10 @@ namespace MimdSchemaProvider
             mdWriter.WriteElementString(MIMD_PREFIX, FILEPATH_ELEMENT_XML, MIMD_NAMESPACE, _filepath);
 
             // modifiedDateStamp Element
-            mdWriter.WriteElementString(MIMD_PREFIX, MODIFIEDDATESTAMP_ELEMENT_XML, MIMD_NAMESPACE, _modifiedDateStamp.ToString("yyyy-MM-dd"));
+            mdWriter.WriteElementString(MIMD_PREFIX, MODIFIEDDATESTAMP_ELEMENT_XML, MIMD_NAMESPACE, _modifiedDateStamp.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 
             // createdDateStamp Element
-            mdWriter.WriteElementString(MIMD_PREFIX, CREATEDDATESTAMP_ELEMENT_XML, MIMD_NAMESPACE, _createdDateStamp.ToString("yyyy-MM-dd"));
+            mdWriter.WriteElementString(MIMD_PREFIX, CREATEDDATESTAMP_ELEMENT_XML, MIMD_NAMESPACE, _createdDateStamp.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture));
 
             // tableType Element
             if (!string.IsNullOrEmpty(_tableType))
@@ -340,10 +350,11 @@ namespace MimdSchemaProvider
             metadataNode = xmlDoc.DocumentElement.SelectSingleNode("mimd:" + MODIFIEDDATESTAMP_ELEMENT_XML, xnm);
             if (metadataNode != null && !string.IsNullOrEmpty(metadataNode.InnerText))
             {
-                // Empty text is skipped above. Other text is parsed with the current culture,
-                // which reads the yyyy-MM-dd form that WriteXML produces. Text that does not parse
-                // throws FormatException. .Date drops any time of day.
-                ModifiedDateStamp = Convert.ToDateTime(metadataNode.InnerText).Date;
+                // Empty text is skipped above. Other text is parsed with the invariant culture and
+                // its Gregorian calendar, which reads the yyyy-MM-dd form that WriteXML produces
+                // on any machine. Text that does not parse throws FormatException. .Date drops any
+                // time of day.
+                ModifiedDateStamp = Convert.ToDateTime(metadataNode.InnerText, CultureInfo.InvariantCulture).Date;
             }
             #endregion modifiedDateStamp
 
@@ -351,7 +362,7 @@ namespace MimdSchemaProvider
             metadataNode = xmlDoc.DocumentElement.SelectSingleNode("mimd:" + CREATEDDATESTAMP_ELEMENT_XML, xnm);
             if (metadataNode != null && !string.IsNullOrEmpty(metadataNode.InnerText))
             {
-                CreatedDateStamp = Convert.ToDateTime(metadataNode.InnerText).Date;
+                CreatedDateStamp = Convert.ToDateTime(metadataNode.InnerText, CultureInfo.InvariantCulture).Date;
             }
             #endregion createdDateStamp
 
@@ -470,7 +481,7 @@ namespace MimdSchemaProvider
 
         #region Record Collection Data
 
-        private const string MIMD_NAMESPACE = "http://www.lanvario.com/teltatro/metadata/1.0";
+        internal const string MIMD_NAMESPACE = "http://www.lanvario.com/teltatro/metadata/1.0";
         private const string CSW_NAMESPACE = "http://opengis.net/cat/cs/2.0.2";
         private const string GCO_NAMESPACE = "http://isotc211.org/2005/gco";
         private const string GMD_NAMESPACE = "http://isotc211.org/2005/gmd";
@@ -1071,9 +1082,11 @@ namespace MimdSchemaProvider
         {
             if (copy == null)
                 copy = new MimdSchema();
-            // The same BoundingBox object is referenced, while both lists go through Clone. The
-            // coordinate system is not placed in the snapshot.
-            copy._boundingBox = BoundingBox;
+            // The bounding box and coordinate system are copied by value, and both lists go
+            // through Clone, so later edits leave the snapshot as it was.
+            copy._boundingBox = new BoundingBox(BoundingBox.WestBoundLongitude, BoundingBox.SouthBoundLatitude,
+                                                BoundingBox.EastBoundLongitude, BoundingBox.NorthBoundLatitude);
+            copy._coordinateSystem = new CoordinateSystem { Code = CoordinateSystem.Code, CodeSpace = CoordinateSystem.CodeSpace };
             copy._categories = (StringObjects)Categories.Clone();
             copy._keywords = (StringObjects)Keywords.Clone();
             copy._createdDateStamp = CreatedDateStamp;
@@ -1093,13 +1106,23 @@ namespace MimdSchemaProvider
 
         /// <summary>
         /// Restores through the setters, so validation errors are worked out again and change
-        /// events are raised, as long as loading is complete.
+        /// events are raised, as long as loading is complete. The bounding box, coordinate system
+        /// and lists are refilled in place, so they keep their change handlers and bindings.
         /// </summary>
         private void CopyFrom(MimdSchema mimdSchema)
         {
-            BoundingBox = mimdSchema.BoundingBox;
-            Categories = (StringObjects)mimdSchema.Categories.Clone();
-            Keywords = (StringObjects)mimdSchema.Keywords.Clone();
+            BoundingBox.WestBoundLongitude = mimdSchema.BoundingBox.WestBoundLongitude;
+            BoundingBox.SouthBoundLatitude = mimdSchema.BoundingBox.SouthBoundLatitude;
+            BoundingBox.EastBoundLongitude = mimdSchema.BoundingBox.EastBoundLongitude;
+            BoundingBox.NorthBoundLatitude = mimdSchema.BoundingBox.NorthBoundLatitude;
+            CoordinateSystem.Code = mimdSchema.CoordinateSystem.Code;
+            CoordinateSystem.CodeSpace = mimdSchema.CoordinateSystem.CodeSpace;
+            Categories.Clear();
+            foreach (StringObject category in mimdSchema.Categories)
+                Categories.Add((StringObject)category.Clone());
+            Keywords.Clear();
+            foreach (StringObject keyword in mimdSchema.Keywords)
+                Keywords.Add((StringObject)keyword.Clone());
             CreatedDateStamp = mimdSchema.CreatedDateStamp;
             Description = mimdSchema.Description;
             FilePath = mimdSchema.FilePath;
