@@ -8,7 +8,8 @@ namespace MimdSchemaProvider
 	public static class ResourceManager
 	{
 
-        private static ResourceDictionary _dictionary = null;
+        // Typed object so that the class loads on a runtime without WPF.
+        private static object _dictionary = null;
         /// <summary>
         /// Loaded once on first use; if both loading attempts fail the field stays null and a later
         /// access tries again.
@@ -29,7 +30,7 @@ namespace MimdSchemaProvider
                     {
                         // Setting Source throws when the pack URI cannot be resolved, which
                         // triggers the relative fallback below.
-                        _dictionary.Source = new Uri("pack://application:,,," + uri, UriKind.RelativeOrAbsolute);
+                        ((ResourceDictionary)_dictionary).Source = new Uri("pack://application:,,," + uri, UriKind.RelativeOrAbsolute);
                     }
                     catch (Exception)
                     {
@@ -51,7 +52,7 @@ namespace MimdSchemaProvider
                         System.Diagnostics.Debug.WriteLine(e.Message);
                     }
                 }
-                return _dictionary;
+                return (ResourceDictionary)_dictionary;
             }
         }
 
@@ -69,7 +70,7 @@ namespace MimdSchemaProvider
 			string retval = "";
 			try
 			{
-				retval = ResourceDictionary[key].ToString();
+				retval = Lookup(key);
 				// Formatting is applied only when arguments are given, so braces in unformatted
 				// strings are left as they are.
 				if ((args != null) && args.Length > 0)
@@ -82,6 +83,15 @@ namespace MimdSchemaProvider
 				return "Error: string '" + key + "' not found in ResourceDictionary";
 			}
 			return retval;
+		}
+
+		/// <summary>
+		/// Kept apart from GetString so that a runtime without WPF fails here, inside GetString's
+		/// try, and gets the error text.
+		/// </summary>
+		private static string Lookup(string key)
+		{
+			return ResourceDictionary[key].ToString();
 		}
 	}
 }
