@@ -258,11 +258,12 @@ namespace CatalogServicesUI
         {
             try
             {
-                // Stored so CancelGetRecordsAsync can abort this exact pool thread. It is written
-                // without the mutex, so a cancel that arrives before this line finds null and
-                // aborts nothing.
+                // Stored so CancelGetRecordsAsync can abort this exact pool thread. A cancel that
+                // arrives before this line finds null and aborts nothing; GetRecords then sends no
+                // request, and the run is reported as cancelled.
                 _mThread = Thread.CurrentThread;
                 GetRecords();
+                e.Cancel = _backgroundWorker.CancellationPending;
             }
             catch (Exception ex)
             {
@@ -347,10 +348,16 @@ namespace CatalogServicesUI
                     doc.Load(configFilePath);
                     foreach (XmlNode node in doc.DocumentElement.SelectNodes("/configuration/NamespaceTranslations/Translation"))
                     {
-                        // A duplicate TypeName or a missing attribute throws here, and every
-                        // Translation after that point is skipped.
-                        _recordTypeToNamespace.Add(node.Attributes["TypeName"].Value,
-                            new NamespaceInfo(node.Attributes["Prefix"].Value, node.Attributes["Uri"].Value));
+                        // A duplicate TypeName or a missing attribute skips only that Translation.
+                        try
+                        {
+                            _recordTypeToNamespace.Add(node.Attributes["TypeName"].Value,
+                                new NamespaceInfo(node.Attributes["Prefix"].Value, node.Attributes["Uri"].Value));
+                        }
+                        catch (Exception ex)
+                        {
+                            Trace.WriteLine(string.Format("Error loading a Namespace Translation from file '{0}'. Error: {1}", configFilePath, ex.Message));
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -398,15 +405,17 @@ namespace CatalogServicesUI
 
             GetRecordsResponse resp = null;
 
+            // A cancel of this asynchronous run that came before its thread could be aborted.
+            if (_backgroundWorker.IsBusy && _backgroundWorker.CancellationPending)
+                return;
+
             // Paging state lives on the shared ServerBrowseInfo. A NextRecord of 0 or less, as
             // after the last page, starts over at position 1 (the first record). Otherwise a query
             // with NextRecord 11 asks for records from 11 on.
             serverInfo.CurrentStartPosition = (serverInfo.NextRecord > 0) ? serverInfo.NextRecord : 1;
 
             GetRecordsRequest req = discovery.CreateGetRecordsRequest();
-            // The request always asks for the Brief element set. The elementSet argument is only
-            // copied into the results.
-            req.ElementSetName = ElementSetType.Brief;
+            req.ElementSetName = elementSet;
             req.TypeNames = typeNames;
             req.OutputSchema = outputSchema;
             req.FilterConstraint = filter;
@@ -426,11 +435,10 @@ namespace CatalogServicesUI
             {
                 discovery.DebugMode = true;
                 resp = discovery.GetRecords(req);
+                // Read from this query's own timer, so queries running at the same time keep
+                // their own timings.
+                results.OperationTime = opTimer.Elapsed;
             }
-            // Read after the using block ends, since the timer is expected to record its elapsed
-            // time when disposed. LastOperationTime is static, so timings from queries running at
-            // the same time can overwrite each other.
-            results.OperationTime = Utilities.OperationTimer.LastOperationTime;
 
             // These updates feed the next call's start position, so a failed request leaves the
             // paging position where it was.

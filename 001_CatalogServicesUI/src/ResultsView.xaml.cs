@@ -63,12 +63,13 @@ namespace CatalogServicesUI
 		private void closeButton_Click(object sender, RoutedEventArgs e)
 		{
 			ListViewItem item = (sender as Button).Tag as ListViewItem;
-			IResultsItem resultsItem = item.Content as IResultsItem;
-			if (item != null)
+			if (item == null)
 			{
-				((ListView)item.Parent).Items.Remove(item);
+				return;
 			}
-			if (resultsItem.ViewBoundsToolBar.buttonViewBoundsOnMap.IsChecked == true)
+			IResultsItem resultsItem = item.Content as IResultsItem;
+			((ListView)item.Parent).Items.Remove(item);
+			if (resultsItem != null && resultsItem.ViewBoundsToolBar.buttonViewBoundsOnMap.IsChecked == true)
 			{
 				// Erasing is only asked for while bounds are marked as drawn.
 				if (this.CatalogBrowserUserControl.DrawBoundsOnMap != null && _boundsToClear)  
@@ -188,7 +189,7 @@ namespace CatalogServicesUI
 			this.searchCriteriaDocument.IsEnabled = true;
 			this.searchCriteriaDocument.Document.IsEnabled = true;
 			// Following the map makes no sense when the search used no map window.
-			checkBoxFollowMap.IsEnabled = !results.MapperWindowInfo.Equals(FilterPanel.NoneDummyMapperWindow);
+			checkBoxFollowMap.IsEnabled = results.MapperWindowInfo != null && !results.MapperWindowInfo.Equals(FilterPanel.NoneDummyMapperWindow);
 
 			DisplayRecords();
 
@@ -230,7 +231,7 @@ namespace CatalogServicesUI
 				// not match positions in Records.
 				if (recordViewer != null)
 				{
-					recordViewer.CatalogServer = _results.ServerInfo.Server;
+					recordViewer.CatalogServer = server;
 					viewer.ViewPanel.Children.Add(recordViewer.UserControl);
 
 					// A transparent or missing viewer background would hide the item's own
@@ -247,7 +248,7 @@ namespace CatalogServicesUI
 					viewer.ActionsOnRecordToolBar.ResultsView = this;
 					// Drawing delegates are wired only when the search named a real map window;
 					// otherwise the toolbars have no way to draw bounds.
-					if (_results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
+					if (_results.SearchDefinition != null && _results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
 					{
 						viewer.ActionsOnRecordToolBar.DrawBoundsOnMap = DrawBoundsOnMap;
 						viewer.ViewBoundsToolBar.DrawBoundsOnMap = DrawBoundsOnMap;
@@ -263,10 +264,7 @@ namespace CatalogServicesUI
 			}
 			// Rebuilding the list drops every item's toolbar state, so bounds drawn for the old
 			// items are erased to keep the map in step with the list.
-			if (this.CatalogBrowserUserControl.DrawBoundsOnMap != null && _boundsToClear)
-			{
-				this.CatalogBrowserUserControl.DrawBoundsOnMap(_results.MapperWindowInfo, null, DrawBoundsType.ClearAll);
-			}
+			DrawBoundsOnMap(_results.MapperWindowInfo, null, DrawBoundsType.ClearAll);
 		}
 
 		public void ListViewSelectByRecord(IRecordViewer record)
@@ -328,7 +326,8 @@ namespace CatalogServicesUI
 			listView.SelectedIndex = 0;
 			
             listView.ScrollIntoView(listView.SelectedItem);
-			return (listView.SelectedItem as ListViewItem).Tag as IRecordViewer;
+			ListViewItem item = listView.SelectedItem as ListViewItem;
+			return item == null ? null : item.Tag as IRecordViewer;
 		}
 
 		public IRecordViewer GetLast()
@@ -336,7 +335,8 @@ namespace CatalogServicesUI
 			
             listView.SelectedIndex = listView.Items.Count - 1;
             listView.ScrollIntoView(listView.SelectedItem);
-			return (listView.SelectedItem as ListViewItem).Tag as IRecordViewer;
+			ListViewItem item = listView.SelectedItem as ListViewItem;
+			return item == null ? null : item.Tag as IRecordViewer;
 		}
 
 		public IRecordViewer GetNext()
@@ -402,7 +402,7 @@ namespace CatalogServicesUI
 				// server's default.
 				recordViewer.DetailOutputSchema = detailsOutputSchema;
                 DrawBoundsOnMapDelegate drawBoundsOnMap = null;
-				if (_results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
+				if (_results.SearchDefinition != null && _results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
 				{
 					drawBoundsOnMap = DrawBoundsOnMap;
 				}
@@ -434,13 +434,17 @@ namespace CatalogServicesUI
 		void IRecordBrowser.ViewDetails()
 		{
 			ListView listView = this.listView;
-			
-            IRecordViewer recordViewer = (listView.SelectedItem as ListViewItem).Tag as IRecordViewer;
+			ListViewItem item = listView.SelectedItem as ListViewItem;
+			if (item == null)
+			{
+				return;
+			}
+            IRecordViewer recordViewer = item.Tag as IRecordViewer;
             recordViewer.DetailOutputSchema = detailsOutputSchema;
 
 			String statusReport = "";
 			DrawBoundsOnMapDelegate drawBoundsOnMap = null;
-			if (_results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
+			if (_results.SearchDefinition != null && _results.SearchDefinition.FilterDefinition.MapWindowName != FilterPanel.NoneDummyMapperWindow.Name)
 			{
 				drawBoundsOnMap = DrawBoundsOnMap;
 			}
@@ -522,7 +526,7 @@ namespace CatalogServicesUI
 				{
 					return true;
 				}
-				else if (this.ServerInfo.NextRecord >= this.ServerInfo.CurrrentNumberOfRecordsMatched)
+				else if (this.ServerInfo.NextRecord <= 0 || this.ServerInfo.NextRecord > this.ServerInfo.CurrrentNumberOfRecordsMatched)
 				{						// at end of server response
 					MessageBox.Show(Properties.Resources.RV_LASTRECORD, Properties.Resources.CB_CATALOGBROWSER, MessageBoxButton.OK, MessageBoxImage.Information);
 				}
@@ -570,20 +574,23 @@ namespace CatalogServicesUI
 				}
 				else
 				{
-					// The page size shown in the combo box wins over the stored MaxRecords, and if
-					// the text is not a number TryParse sets number to 0. Stepping back uses the
-					// new size, e.g. start 21 with page size 10 requests from 11.
-					int number = this.ServerInfo.MaxRecords;
-			        int.TryParse(_catalogBrowserUserControl.comboBoxPageSize.Text, out number);
-			        if (this.ServerInfo.MaxRecords != number)
+					// The page size shown in the combo box wins over the stored MaxRecords when it is
+					// a positive number. Stepping back uses the new size, e.g. start 21 with page
+					// size 10 requests from 11.
+					int number;
+			        if (int.TryParse(_catalogBrowserUserControl.comboBoxPageSize.Text, out number) && number > 0)
 			        {
 			            this.ServerInfo.MaxRecords = number;
 			        }
-					// NextRecord is set before GetRecords so the request starts one page earlier;
-					// GetLast then selects the record just before the old first one.
-					this.ServerInfo.NextRecord = this.ServerInfo.CurrentStartPosition - this.ServerInfo.MaxRecords;
+					// NextRecord is set before GetRecords so the request starts one page earlier, but
+					// not before the first record; the record just before the old first one is then
+					// selected.
+					int oldStart = this.ServerInfo.CurrentStartPosition;
+					int start = Math.Max(1, oldStart - this.ServerInfo.MaxRecords);
+					this.ServerInfo.NextRecord = start;
 					_catalogBrowserUserControl.GetRecords(ServerInfo, _results.ElementSet, _results.TypeNames, _results.OutputSchema, _results.Filter, false);
-					GetLast();
+					listView.SelectedIndex = oldStart - start - 1;
+					listView.ScrollIntoView(listView.SelectedItem);
 					return true;
 
 				}

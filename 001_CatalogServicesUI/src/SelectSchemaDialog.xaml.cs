@@ -109,8 +109,7 @@ namespace CatalogServicesUI
             try
             {
                 
-                // A failed catalog (no capabilities or an exception) leaves _catalog pointing at
-                // it even though the selection is cleared.
+                // A catalog whose schemas fail to load below stays in _catalog, with OK disabled.
                 _catalog = cboCatalog.SelectedItem as Server;
                 if (_catalog != null)
                 {
@@ -119,8 +118,10 @@ namespace CatalogServicesUI
                     if(_catalog.Capabilities == null)
                     {
                         System.Windows.MessageBox.Show(Properties.Resources.CBUC_PARALINESERVERNOTAVAILABLE);
-                        // Clearing the selection re-enters this handler with a null item, which
-                        // does nothing.
+                        // The failed catalog's selection, and the schemas of the one before it,
+                        // are cleared, and OK stays off; the nested handler only clears _catalog.
+                        cboOutputSchema.Items.Clear();
+                        buttonSubmit.IsEnabled = false;
                         cboCatalog.SelectedItem = null;
                         return;
                     }
@@ -186,7 +187,8 @@ namespace CatalogServicesUI
 
              catch (Exception)
             {
-                // Any failure reading capabilities or schemas just disables OK.
+                // Any failure reading capabilities or schemas clears the schemas and disables OK.
+                cboOutputSchema.Items.Clear();
                 buttonSubmit.IsEnabled = false;
             }
         }

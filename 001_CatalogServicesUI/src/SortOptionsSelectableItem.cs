@@ -2,16 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using LANVARIO.Ogc.Csw.OgcRim;
-using LANVARIO.Ogc.Utilities;
-
-using CatRim = LANVARIO.Ogc.Csw.Discovery.Rim;
-using LANVARIO.Ogc.Csw.Discovery;
-using LANVARIO.Ogc.Csw.Discovery.Rim;
-using LANVARIO.Ogc.Csw.Filter;
-using CatalogWFSClient;
-using Teltatro.Catalog.Services;
-
 namespace CatalogServicesUI
 {
     /// <summary>
