@@ -13,6 +13,7 @@ namespace CatalogServicesUI
     public class SchemaViewerFactory
     {
         private static List<ISchemaViewerProvider> _list;
+        private static List<ISearchSemanticsProvider> _searchProviders = new List<ISearchSemanticsProvider>();
 
         /// <summary>
         /// Runs once per AppDomain before first use, so providers are fixed for the life of the
@@ -56,6 +57,27 @@ namespace CatalogServicesUI
                 // order used here.
                 return new System.Collections.ObjectModel.Collection<ISchemaViewerProvider>(_list);
             }
+        }
+
+        /// <summary>
+        /// The search semantics that the loaded providers give for any of the keys (record type
+        /// names such as csw:Record, or a server type), merged in provider order.
+        /// </summary>
+        public static ISearchSemanticsDictionary GetSearchSemantics(IEnumerable<string> providerSupportKeys, LANVARIO.Ogc.Ows.Client.NamedWithValues supportedIsoQueryables)
+        {
+            SearchSemanticsDictionary semantics = new SearchSemanticsDictionary();
+            foreach (ISearchSemanticsProvider provider in _searchProviders)
+            {
+                foreach (string key in providerSupportKeys)
+                {
+                    ISearchSemanticsDefinition definition = provider.GetSearchSemantics(key);
+                    if (definition != null)
+                    {
+                        definition.GetSearchSemantics(semantics, supportedIsoQueryables);
+                    }
+                }
+            }
+            return semantics;
         }
 
         public static IRecordViewer GetViewerForRecord(String viewName, string xmlRecord, ISchemaInfo ISchemaInfo)
@@ -253,23 +275,26 @@ namespace CatalogServicesUI
                 foreach (Type t in ar.GetTypes())
                 {
                     // Matches by simple type name in any namespace; every "Register" type gets
-                    // AddProviders invoked with the shared list, which it is expected to append
-                    // to.
+                    // AddProviders invoked with each shared list (viewer providers, search
+                    // semantics providers) it has an overload for, and is expected to append to it.
                     if (t.Name == "Register")
                     {
-                        object[] objs = new object[] { _list };
+                        foreach (object list in new object[] { _list, _searchProviders })
+                        {
+                            object[] objs = new object[] { list };
 
-                        try
-                        {
-                            System.Diagnostics.Trace.WriteLine($"About to call AddProviders() on provider {t.Name} [{ar.FullName}] from {ar.Location}");
-                            // Static members of any visibility are accepted, so AddProviders may
-                            // be private.
-                            t.InvokeMember("AddProviders", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, null, objs);
-                            System.Diagnostics.Trace.WriteLine("Load successful.");
-                        }
-                        catch (Exception ex)
-                        {
-                            System.Diagnostics.Trace.WriteLine("Load failed.: " + ex.ToString());
+                            try
+                            {
+                                System.Diagnostics.Trace.WriteLine($"About to call AddProviders() on provider {t.Name} [{ar.FullName}] from {ar.Location}");
+                                // Static members of any visibility are accepted, so AddProviders may
+                                // be private.
+                                t.InvokeMember("AddProviders", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.InvokeMethod, null, null, objs);
+                                System.Diagnostics.Trace.WriteLine("Load successful.");
+                            }
+                            catch (Exception ex)
+                            {
+                                System.Diagnostics.Trace.WriteLine("Load failed.: " + ex.ToString());
+                            }
                         }
                     }
                 }

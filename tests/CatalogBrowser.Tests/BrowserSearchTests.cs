@@ -1,0 +1,68 @@
+using System;
+using System.IO;
+using System.Xml;
+using CatalogServicesUI;
+using LANVARIO.Ogc.Filter;
+using LANVARIO.Ogc.Ows;
+using SchemaProviderDefinitions;
+using Xunit;
+
+namespace CatalogBrowser.Tests
+{
+    public class BrowserSearchTests
+    {
+        private static XmlDocument WriteFilter(IFilter filter)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter w = XmlWriter.Create(text))
+            {
+                w.WriteStartElement("ogc", "Filter", "http://www.opengis.net/ogc");
+                FilterWriter.Write(filter, w);
+                w.WriteEndElement();
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text.ToString());
+            return doc;
+        }
+
+        [Fact]
+        public void SearchCriteriaBecomeOneFilterOnTheSemanticsFields()
+        {
+            SearchSemanticsDictionary semantics = new SearchSemanticsDictionary();
+            semantics.Namespaces.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
+            semantics.Namespaces.AddNamespace("dct", "http://purl.org/dc/terms/");
+            semantics[SearchSemantic.Title].Add("dc:title");
+            semantics[SearchSemantic.Keyword].Add("dc:subject");
+            semantics[SearchSemantic.ModifiedDate].Add("dct:modified");
+
+            FilterDefinition criteria = new FilterDefinition();
+            criteria.Semantics = semantics;
+            Assert.Null(criteria.CreateFilter());
+
+            criteria.SearchText = "roads";
+            criteria.TextSemantics.Add(SearchSemantic.Title);
+            criteria.TextSemantics.Add(SearchSemantic.Keyword);
+            criteria.DateSemantic = SearchSemantic.ModifiedDate;
+            criteria.DateFrom = new DateTime(2010, 3, 5);
+            criteria.MapperWindowInfo = new MapperWindowInfo(7, "Map1") { BBox = new WGS84BoundingBox(-10, 40, 5, 52) };
+            criteria.SpatialOperator = SpatialOperatorSelectableEnum.within;
+
+            XmlDocument doc = WriteFilter(criteria.CreateFilter());
+            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
+            ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
+            XmlNode and = doc.SelectSingleNode("/ogc:Filter/ogc:And", ns);
+            Assert.Equal(3, and.ChildNodes.Count);
+            Assert.Equal(2, and.SelectNodes("ogc:Or/ogc:PropertyIsLike[ogc:Literal='*roads*']", ns).Count);
+            XmlNode title = and.SelectSingleNode("ogc:Or/ogc:PropertyIsLike/ogc:PropertyName[.='dc:title']", ns);
+            Assert.Equal("http://purl.org/dc/elements/1.1/", title.GetNamespaceOfPrefix("dc"));
+            Assert.Equal("2010-03-05T00:00:00", and.SelectSingleNode("ogc:PropertyIsGreaterThanOrEqualTo[ogc:PropertyName='dct:modified']/ogc:Literal", ns).InnerText);
+            Assert.NotNull(and.SelectSingleNode("ogc:Within", ns));
+
+            // Without fields for the chosen semantics the text is looked for in any text.
+            criteria.TextSemantics.Clear();
+            criteria.DateFrom = null;
+            criteria.MapperWindowInfo = null;
+            Assert.Equal("AnyText", WriteFilter(criteria.CreateFilter()).SelectSingleNode("//ogc:PropertyName", ns).InnerText);
+        }
+    }
+}
