@@ -28,12 +28,9 @@ namespace CatalogBrowser.Tests
         [Fact]
         public void SearchCriteriaBecomeOneFilterOnTheSemanticsFields()
         {
+            // The CSW record's semantics, as the browser gets them for the type csw:Record.
             SearchSemanticsDictionary semantics = new SearchSemanticsDictionary();
-            semantics.Namespaces.AddNamespace("dc", "http://purl.org/dc/elements/1.1/");
-            semantics.Namespaces.AddNamespace("dct", "http://purl.org/dc/terms/");
-            semantics[SearchSemantic.Title].Add("dc:title");
-            semantics[SearchSemantic.Keyword].Add("dc:subject");
-            semantics[SearchSemantic.ModifiedDate].Add("dct:modified");
+            new CswRecordSchemaProvider.CswSearchSemantics().GetSearchSemantics(semantics, null);
 
             FilterDefinition criteria = new FilterDefinition();
             criteria.Semantics = semantics;
@@ -52,10 +49,10 @@ namespace CatalogBrowser.Tests
             ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
             XmlNode and = doc.SelectSingleNode("/ogc:Filter/ogc:And", ns);
             Assert.Equal(3, and.ChildNodes.Count);
-            Assert.Equal(2, and.SelectNodes("ogc:Or/ogc:PropertyIsLike[ogc:Literal='*roads*']", ns).Count);
+            Assert.Equal(4, and.SelectNodes("ogc:Or/ogc:PropertyIsLike[ogc:Literal='*roads*']", ns).Count);
             XmlNode title = and.SelectSingleNode("ogc:Or/ogc:PropertyIsLike/ogc:PropertyName[.='dc:title']", ns);
             Assert.Equal("http://purl.org/dc/elements/1.1/", title.GetNamespaceOfPrefix("dc"));
-            Assert.Equal("2010-03-05T00:00:00", and.SelectSingleNode("ogc:PropertyIsGreaterThanOrEqualTo[ogc:PropertyName='dct:modified']/ogc:Literal", ns).InnerText);
+            Assert.Equal("2010-03-05T00:00:00", and.SelectSingleNode("ogc:Or/ogc:PropertyIsGreaterThanOrEqualTo[ogc:PropertyName='dct:modified']/ogc:Literal", ns).InnerText);
             Assert.NotNull(and.SelectSingleNode("ogc:Within", ns));
 
             // Without fields for the chosen semantics the text is looked for in any text.
