@@ -192,5 +192,20 @@ namespace CatalogBrowser.Tests
             Assert.Equal("id=a%26b%20%231%2B2%25&outputSchema=http%3A%2F%2Fwww.isotc211.org%2F2005%2Fgmd&melsanex=true",
                 query.Invoke(null, new object[] { "a&b #1+2%", "http://www.isotc211.org/2005/gmd" }));
         }
+
+        [Fact]
+        public void RecordLinksBecomeDistributionOptions()
+        {
+            string record = "<csw:Record xmlns:csw='http://www.opengis.net/cat/csw/2.0.2' xmlns:dc='http://purl.org/dc/elements/1.1/' xmlns:dct='http://purl.org/dc/terms/'>" +
+                "<dc:title>Roads</dc:title><dct:references scheme='OGC:WMS'> http://127.0.0.1/wms?REQUEST=GetMap </dct:references>" +
+                "<dc:URI protocol='FILE' name='Roads table' description='MapInfo table'>file:///C:/data/roads.tab</dc:URI></csw:Record>";
+
+            List<IDistributionInfo> links = SchemaProviderCommon.DistributionInfo.ReadLinks(record);
+
+            Assert.Equal(new[] { "http://127.0.0.1/wms?REQUEST=GetMap", "file:///C:/data/roads.tab" }, links.Select(l => l.Url));
+            Assert.Equal(new[] { "OGC:WMS", "FILE" }, links.Select(l => l.Protocol));
+            Assert.Equal(new[] { "Roads", "Roads table" }, links.Select(l => l.Name));
+            Assert.Equal("MapInfo table", links[1].Description);
+        }
     }
 }
