@@ -1,7 +1,6 @@
 using System.Text;
 using System.Text.RegularExpressions;
 using LANVARIO.MelsaNex;
-using CatalogServices;
 using SchemaProviderDefinitions;
 using System.Collections.Generic;
 

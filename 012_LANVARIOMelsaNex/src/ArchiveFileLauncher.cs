@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows;
-using CatalogServicesUI = LANVARIO.CatalogBrowser.UI.Properties.Resources;
 using SevenZipDecompress = LANVARIO.Ogc.Csw.SevenZip;
 
 namespace LANVARIO.MelsaNex

@@ -8,7 +8,7 @@ namespace LANVARIO.MelsaNex
         /// <summary>
         /// Builds a new brush on every read; the colour cannot be changed through it.
         /// </summary>
-        public Brush Brush { get { return new SolidColorBrush(Color); } }
+        public System.Windows.Media.Brush Brush { get { return new SolidColorBrush(Color); } }
         public string Name { get; set; }
     }
 }

@@ -66,12 +66,12 @@ namespace LANVARIO.MelsaNex
         }
 
         public static readonly DependencyProperty SelectedBrushProperty =
-          DependencyProperty.Register("SelectedBrush", typeof(Brush), typeof(ComboColorPicker),
+          DependencyProperty.Register("SelectedBrush", typeof(System.Windows.Media.Brush), typeof(ComboColorPicker),
           new FrameworkPropertyMetadata(OnSelectedBrushChanged));
         /// <summary> The currently selected solid color brush</summary>
-        public Brush SelectedBrush
+        public System.Windows.Media.Brush SelectedBrush
         {
-            get { return (Brush)GetValue(SelectedBrushProperty); }
+            get { return (System.Windows.Media.Brush)GetValue(SelectedBrushProperty); }
             set { SetValue(SelectedBrushProperty, value); }
         }
 
@@ -114,8 +114,8 @@ namespace LANVARIO.MelsaNex
         }
                
         /// <summary> A brush that paints a checker board pattern. Used for visualizing transparency</summary>
-        private static Brush _CheckerBrush = CreateCheckerBrush();
-        public static Brush CheckerBrush
+        private static System.Windows.Media.Brush _CheckerBrush = CreateCheckerBrush();
+        public static System.Windows.Media.Brush CheckerBrush
         {
             get { return _CheckerBrush; }
         }
@@ -156,7 +156,7 @@ ColorList1.SelectedValuePath = "Color";
             return sb.ToString();
         }
 
-        public static Brush CreateCheckerBrush()
+        public static System.Windows.Media.Brush CreateCheckerBrush()
         {
             var brush = new DrawingBrush();
             var background = new GeometryDrawing(Brushes.White, null,

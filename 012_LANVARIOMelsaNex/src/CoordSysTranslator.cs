@@ -26,10 +26,9 @@ namespace LANVARIO.MelsaNex
                 XmlNodeList nodes = translationDoc.DocumentElement.SelectNodes("/configuration/CrsTranslations/Translation");
                 foreach (XmlNode node in nodes)
                 {
-                    // A duplicate key or a missing attribute throws and stops loading. Earlier
-                    // entries are kept, and the two maps can then differ by one entry.
-                    rtn._teltaTroToExternal.Add(node.Attributes["TeltaTro"].Value, node.Attributes["External"].Value);
-                    rtn._externalToTeltaTro.Add(node.Attributes["External"].Value, node.Attributes["TeltaTro"].Value);
+                    // A repeated name takes the later translation, in both maps alike.
+                    rtn._teltaTroToExternal[node.Attributes["TeltaTro"].Value] = node.Attributes["External"].Value;
+                    rtn._externalToTeltaTro[node.Attributes["External"].Value] = node.Attributes["TeltaTro"].Value;
                 }
 
             }

@@ -159,7 +159,7 @@ namespace LANVARIO.MelsaNex
             var qualifiedRecord = CatalogBrowserUserControl.GetDetailRecord(this._discovery, record, out currentSchemaName);
             // A null editor means no schema viewer is registered for this record's schema; the
             // user is told and null is returned.
-            var editor = SchemaViewerFactory.GetEditorForRecord(qualifiedRecord);
+            var editor = SchemaViewerFactory.GetEditorForRecord(qualifiedRecord, new SchemaInfo(record.CatalogServer));
             if (editor == null)
             {
                 System.Windows.MessageBox.Show(string.Format(CatalogServicesUI.ResourceManager.GetString("ResultsView.MessageBox.Message.NoEditorFound"), record.OutputSchema),
@@ -203,8 +203,8 @@ namespace LANVARIO.MelsaNex
                     {
                         // Deletes by an equality filter on the Identifier property, so every
                         // server record with this ID is removed.
-                        var filter = Utilities.CreatePropertyIsEqualToFilter(record.ID, "Identifier");
-                        recordsDeleted = _manager.DeleteByFilter(ProtocolMethod.POST, filter);
+                        var filter = LANVARIO.Ogc.Filter.Utilities.CreatePropertyIsEqualToFilter(record.ID, "Identifier", null);
+                        recordsDeleted = _manager.DeleteByFilter(ProtocolMethod.Post, filter);
                         // Zero deletions counts as a failure, so true is returned only when at
                         // least one record was removed without an exception.
                         if (recordsDeleted == 0)

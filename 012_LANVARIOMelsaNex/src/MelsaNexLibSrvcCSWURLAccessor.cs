@@ -34,14 +34,15 @@ namespace LANVARIO.MelsaNex
             {
                 string catalogURLs = InteropHelper.GetLibraryServiceInfo(LIBSRVC_INFO_LISTCSWURL);
                 
-                // Empty entries are kept, e.g. "a;b;" adds "a", "b" and "". URLs are appended
+                // Empty entries are skipped, e.g. "a;b;" adds "a" and "b". URLs are appended
                 // without clearing the collection.
-                string[] urls = catalogURLs.Split(';');
+                string[] urls = catalogURLs.Split(new char[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (string url in urls)
                     CatalogURLS.Add(url);
+                return urls.Length > 0;
             }
-            // Always true, whether or not any URLs were added.
-            return true;
+            // True only when some addresses were read.
+            return false;
         }
 
         #endregion

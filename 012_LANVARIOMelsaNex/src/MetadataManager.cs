@@ -17,8 +17,6 @@ using CatalogServicesUI;
 using SchemaProviderDefinitions;
 using System.IO.Compression;
 using Utilities;
-using LANVARIO.TeltaTroPro.Support.FileLaunchers;
-using LANVARIO.TeltaTroPro.Support.DistributionInfoHandlers;
 using TeltaTro;
 using TeltaTro.MelsaNex.Interop;
 using System.Globalization;
@@ -33,12 +31,7 @@ using System.Diagnostics.CodeAnalysis;
 using System.Reflection;
 using System.Net;
 using System.Windows.Controls;
-using LANVARIO.Ogc.Csw.Encoding.WSDL;
 using LANVARIO.Ogc.Csw.Client.TeltaTroCSW;
-using LANVARIO.Ogc.Csw.Encoding.XML;
-using LANVARIO.Ogc.Ows.Encoding;
-using LANVARIO.Ogc.Ows.Encoding.XML;
-using LANVARIO.Ogc.Csw.Client.CShapCSW;
 using BoundingBox = LANVARIO.Ogc.Ows.BoundingBox;
 
 namespace LANVARIO.MelsaNex
@@ -120,7 +113,7 @@ namespace LANVARIO.MelsaNex
                 appWindowHwnd = _hwndSource.Handle;
             }
 
-            if (appWindowHwnd != IntPtr.Zero)
+            if (appWindowHwnd == IntPtr.Zero)
             {
                 appWindowHwnd = hwnd;
             }
@@ -391,14 +384,6 @@ namespace LANVARIO.MelsaNex
                                     ref lowerLeftLatitude,
                                     ref upperRightLongitude,
                                     ref upperRightLatitude);
-
-                // Both calls write into the same four variables, so the box holds the values from
-                // this second call.
-                InteropHelper.GetMapperBounds(windowId,
-                                                ref lowerLeftLongitude,
-                                                ref lowerLeftLatitude,
-                                                ref upperRightLongitude,
-                                                ref upperRightLatitude);
 
                 // the helper for the bbox selected the default CRS
                 bbox = new WGS84BoundingBox(lowerLeftLongitude,
@@ -695,17 +680,17 @@ namespace LANVARIO.MelsaNex
         {
             // If our size is non-0 and less than two times our single panel width,
             //  if we aren't in that mode, change to single panel mode
-            DisplayMode desiredMode = DisplayMode.TwoPanel;
+            DisplayMode desiredMode = DisplayMode.Wide;
 
             // If we're not wide enough to go on, close up shop?
             if (e.NewSize.Width < _catalogBrowserUserControl.SearchPanelWidth * 2.0)
             {
                 // Should go to Single display mode
-                desiredMode = DisplayMode.SinglePanel;
+                desiredMode = DisplayMode.Narrow;
             }
             else
             {
-                desiredMode = DisplayMode.TwoPanel;
+                desiredMode = DisplayMode.Wide;
             }
 
             _catalogBrowserUserControl.DisplayMode = desiredMode;
@@ -783,7 +768,7 @@ namespace LANVARIO.MelsaNex
                 _catalogBrowserUserControl.SetMapperWindowAsFront -=
                     new SetMapperWindowAsFrontEventHandler(OnSetMapperWindowAsFront);
 
-                _catalogBrowserUserControl.SizeChanged +=
+                _catalogBrowserUserControl.SizeChanged -=
                     new System.Windows.SizeChangedEventHandler(catalogBrowserUserControl_SizeChanged);
             }
 
@@ -803,6 +788,12 @@ namespace LANVARIO.MelsaNex
             {
                 _servers = null;
             }
+
+            // A later SearchCatalogs builds a new control and dock window and wires them again.
+            _dockWindow = null;
+            _catalogBrowserUserControl = null;
+            _hwndSource?.Dispose();
+            _hwndSource = null;
         }
 
         // -------------------------------- CreateDockWindow AS DOCK WINDOW ------
@@ -1037,7 +1028,8 @@ namespace LANVARIO.MelsaNex
             }
 
 
-            IRecordViewer viewer = null;
+            // The first record found is the one shown and linked.
+            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), response.SearchResults.Records[0].RawValue, new SchemaInfo(catalogServer));
 
             if (viewer == null)
             {
@@ -1128,9 +1120,7 @@ namespace LANVARIO.MelsaNex
                 }
 
 
-                /*
-                 * Should we be able to create a new record here?
-                 */
+                // Nothing was found: the user may create a new record for the table.
                 if (catalog != null && catalog.CanEdit)
                 {
                    // Check if it supports TeltaTro.InsertMIMD before asking if they wish to add metadata?
@@ -1146,6 +1136,7 @@ namespace LANVARIO.MelsaNex
                                                 MessageBoxImage.Question);
                         if (result == MessageBoxResult.Yes)
                         {
+                            CreateMetadata(hMainWnd, path, serverFilePath, catalog);
                         }
                     }
                 }
@@ -1785,37 +1776,39 @@ namespace LANVARIO.MelsaNex
                             IMBGlobal mBGlobal = dMBGlobal as IMBGlobal;
                             string prop = name.Substring(14);
 
+                            // A non-numeric value is skipped; the other style fields are still read.
+                            int value;
+                            if (!int.TryParse(mBGlobal.Value, out value))
+                                continue;
+
                             switch (prop)
                             {
                                 case "pen_width":
-                                    // int.Parse throws on a non-numeric global value. The catch
-                                    // below then stops the loop, and later style fields are left
-                                    // unread.
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Width = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Width = value;
                                     break;
                                 case "pen_pattern":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Pattern = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Pattern = value;
                                     break;
                                 case "pen_color_red":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Red = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Red = value;
                                     break;
                                 case "pen_color_green":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Green = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Green = value;
                                     break;
                                 case "pen_color_blue":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Blue = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Pen.Blue = value;
                                     break;
                                 case "lyrtranslucency":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.LayerTranslucency = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.LayerTranslucency = value;
                                     break;
                                 case "brush_pattern":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.Pattern = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.Pattern = value;
                                     break;
                                 case "brush_fgcolor":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.ForegroundColor = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.ForegroundColor = value;
                                     break;
                                 case "brush_bgcolor":
-                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.BackgroundColor = int.Parse(mBGlobal.Value);
+                                    _catalogBrowserOptions.BBoxOverlayStyle.Brush.BackgroundColor = value;
                                     break;
                                 default:
                                     break;
@@ -1984,8 +1977,14 @@ namespace LANVARIO.MelsaNex
 
                     // Unwire our event from the catalog browser user control and do the overlay, then rewire
                     UpdateMapperBBox -= new UpdateMapperBBoxEventHandler(_catalogBrowserUserControl.OnUpdateMapperBBox);
-                    mbAppIfc.Do("bbox_overlay");
-                    UpdateMapperBBox += new UpdateMapperBBoxEventHandler(_catalogBrowserUserControl.OnUpdateMapperBBox);
+                    try
+                    {
+                        mbAppIfc.Do("bbox_overlay");
+                    }
+                    finally
+                    {
+                        UpdateMapperBBox += new UpdateMapperBBoxEventHandler(_catalogBrowserUserControl.OnUpdateMapperBBox);
+                    }
                 }
             }
             catch (Exception x)
@@ -2148,7 +2147,7 @@ namespace LANVARIO.MelsaNex
             string strUrl = string.Empty;
 
             // Only the first returned record is shown.
-            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), idr.Records[0].RawValue);
+            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), idr.Records[0].RawValue, new SchemaInfo(catalogServer));
 
             if (viewer == null)
             {
@@ -2389,9 +2388,10 @@ namespace LANVARIO.MelsaNex
 
         private static void SetTableMetadata(string tableName, string catalogServerUrl, string recordId, string outputSchema)
         {
-            // Server URL and record ID are both required. The schema key is only written when
-            // outputSchema is given.
-            if (tableName == null || catalogServerUrl == null || recordId == null)
+            // Server URL and record ID are both required, and neither may be longer than the host
+            // keeps (239 characters), so no table gets half a link. The schema key is only written
+            // when outputSchema is given.
+            if (tableName == null || catalogServerUrl == null || recordId == null || catalogServerUrl.Length > 239 || recordId.Length > 239)
                 return;
 
             // Each metadata key is the shared resource prefix followed by a per-field suffix.
