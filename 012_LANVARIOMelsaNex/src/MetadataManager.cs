@@ -680,17 +680,17 @@ namespace LANVARIO.MelsaNex
         {
             // If our size is non-0 and less than two times our single panel width,
             //  if we aren't in that mode, change to single panel mode
-            DisplayMode desiredMode = DisplayMode.Wide;
+            DisplayMode desiredMode = DisplayMode.TwoPanel;
 
             // If we're not wide enough to go on, close up shop?
             if (e.NewSize.Width < _catalogBrowserUserControl.SearchPanelWidth * 2.0)
             {
                 // Should go to Single display mode
-                desiredMode = DisplayMode.Narrow;
+                desiredMode = DisplayMode.SinglePanel;
             }
             else
             {
-                desiredMode = DisplayMode.Wide;
+                desiredMode = DisplayMode.TwoPanel;
             }
 
             _catalogBrowserUserControl.DisplayMode = desiredMode;
