@@ -920,6 +920,7 @@ namespace LANVARIO.MelsaNex
                     _servers.CSWURLAccessor = new MelsaNexLibSrvcCSWURLAccessor();
 
                     _servers.Load(xmlFilePath);
+                    _servers.CollectionChanged += servers_CollectionChanged;
                 }
                 catch (Exception x)
                 {
