@@ -21,9 +21,10 @@ namespace LANVARIO.MelsaNex
             // The order of this list is a priority: the first extension that matches in a
             // directory wins and the others are not looked at.
             LAUNCHABLE_FILE_EXTENSIONS.Add("*.wor");
-            LAUNCHABLE_FILE_EXTENSIONS.Add("*.gst");
             LAUNCHABLE_FILE_EXTENSIONS.Add("*.tab");
             LAUNCHABLE_FILE_EXTENSIONS.Add("*.shp");
+            // Geosets last: they are only reported as not supported.
+            LAUNCHABLE_FILE_EXTENSIONS.Add("*.gst");
         }
 
         /// <see cref="IFileLauncher.CanLaunch"/>
@@ -104,11 +105,19 @@ namespace LANVARIO.MelsaNex
             }
             catch (Exception ex)
             {
-                System.Windows.MessageBox.Show(ex.Message, CatalogServicesUI.ResourceManager.GetString("CatalogBrowser"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
+                ShowExtractError(ex);
                 return null;
             }
             
             return workingDir;
+        }
+
+        /// <summary>
+        /// Kept apart so that archives are extracted on a runtime without WPF.
+        /// </summary>
+        private static void ShowExtractError(Exception ex)
+        {
+            System.Windows.MessageBox.Show(ex.Message, CatalogServicesUI.ResourceManager.GetString("CatalogBrowser"), MessageBoxButton.OK, MessageBoxImage.Asterisk);
         }
 
         /// <summary>

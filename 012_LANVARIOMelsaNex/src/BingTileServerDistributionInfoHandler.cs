@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using TeltaTro;
 
@@ -29,8 +30,8 @@ namespace LANVARIO.MelsaNex
         #region Can Handle
         public override bool CanHandle(IDistributionInfo info)
         {
-            // Check for the .../tiles/ directory or any g= param.
-            return (info.Url.Contains("/tiles/") || info.Url.Contains("g="));
+            // Check for the .../tiles/ directory or a g= param.
+            return (info.Url.Contains("/tiles/") || Regex.IsMatch(info.Url, "[?&]g="));
         }
         #endregion
 

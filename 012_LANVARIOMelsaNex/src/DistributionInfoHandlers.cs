@@ -20,10 +20,11 @@ namespace LANVARIO.MelsaNex
                     _handlers.Add(new WebArchiveDistributionInfoHandler());
                     _handlers.Add(new WmsDistributionInfoHandler());
                     _handlers.Add(new WfsDistributionInfoHandler());
+                    // Files come before the tile servers, whose tests would also match file paths.
+                    _handlers.Add(new FileDistributionInfoHandler());
                     _handlers.Add(new OpenStreetMapTileServerDistributionInfoHandler());
                     _handlers.Add(new TeltaTroRestTileServerDistributionInfoHandler());
                     _handlers.Add(new BingTileServerDistributionInfoHandler());
-                    _handlers.Add(new FileDistributionInfoHandler());
                     _handlers.Add(new UnknownDistributionInfoHandler());
                 }
                 return _handlers;

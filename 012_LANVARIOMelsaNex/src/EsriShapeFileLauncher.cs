@@ -43,15 +43,13 @@ namespace LANVARIO.MelsaNex
             if (File.Exists(tableToSearch))
             {
                 var dialogMessage = String.Format(ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.IsFileExists"),
-                    info.FileInfo.FullName.ToLower().Replace(".shp", ".Tab"));
+                    tableToSearch);
                 if (System.Windows.Forms.MessageBox.Show(dialogMessage,
                     ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.FileAlreadyExists"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
                 {
                     // Yes overwrites: the shapefile is registered again to the existing table
                     // path.
                     InteropHelper.RegisterESRIShapeFile(info.FileInfo.FullName, charSet, displayCoordSys, tableToSearch);
-
-                    tableName = tableToSearch;
                 }
                 else
                 {
@@ -59,21 +57,23 @@ namespace LANVARIO.MelsaNex
                     saveDialog.DefaultExt = ".Tab";
                     saveDialog.InitialDirectory = savePath;
                     saveDialog.Title = ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.Dialog.Title.SaveShapeFileAsTabFile");
-                    // If the dialog is cancelled, nothing is registered and tableName keeps its
-                    // incoming value.
+                    // If the dialog is cancelled, nothing is registered or opened.
                     if (saveDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
                     {
-                        tableName = saveDialog.FileName;
-                        InteropHelper.RegisterESRIShapeFile(info.FileInfo.FullName, charSet, displayCoordSys, tableName);
+                        tableToSearch = saveDialog.FileName;
+                        InteropHelper.RegisterESRIShapeFile(info.FileInfo.FullName, charSet, displayCoordSys, tableToSearch);
+                    }
+                    else
+                    {
+                        return null;
                     }
                 }
             }
             else
             {
                 InteropHelper.RegisterESRIShapeFile(info.FileInfo.FullName, charSet, displayCoordSys, tableToSearch);
-
-                tableName = tableToSearch;
             }
+            // The table launcher opens the registered table and gives its name for the record link.
             List<FileLaunchInfo> rtnLaunchInfo = new List<FileLaunchInfo>();
             rtnLaunchInfo.Add(new FileLaunchInfo(new FileInfo(tableToSearch)));
             return rtnLaunchInfo;

@@ -834,7 +834,7 @@ namespace LANVARIO.MelsaNex
 
             if (path.StartsWith("file:", StringComparison.InvariantCultureIgnoreCase))
             {
-                path = path.Substring(5);
+                path = new Uri(path).LocalPath;
             }
 
             path = path.Replace("/", "\\");

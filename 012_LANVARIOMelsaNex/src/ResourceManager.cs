@@ -12,7 +12,8 @@ namespace LANVARIO.MelsaNex
     public static class ResourceManager
     {
 
-        static ResourceDictionary _dictionary = null;
+        // Typed object so that the class loads on a runtime without WPF.
+        static object _dictionary = null;
         static ResourceDictionary ResourceDictionary
         {
             get
@@ -26,7 +27,7 @@ namespace LANVARIO.MelsaNex
                     string alternateUICulture = "/" + assemblyName + ";component/ResourceDictionary.xaml";
                     try
                     {
-                        _dictionary.Source = new Uri("pack://application:,,," + alternateUICulture, UriKind.RelativeOrAbsolute);
+                        ((ResourceDictionary)_dictionary).Source = new Uri("pack://application:,,," + alternateUICulture, UriKind.RelativeOrAbsolute);
                     }
                     catch (Exception)
                     {
@@ -46,7 +47,7 @@ namespace LANVARIO.MelsaNex
                         System.Diagnostics.Debug.WriteLine(ex.Message);
                     }
                 }
-                return _dictionary;
+                return (ResourceDictionary)_dictionary;
             }
         }
 

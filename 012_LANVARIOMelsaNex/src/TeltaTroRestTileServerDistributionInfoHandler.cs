@@ -119,6 +119,7 @@ namespace LANVARIO.MelsaNex
                 // os[0] is always going to be the json property name, os[1] the value, and os[2] will only be present if this is
                 // the coordsys
                 string[] items = teltaTroDescription.Split(',');
+                ushort number;
                 foreach (string item in items)
                 {
                     // With quotes removed, "coordSys":"epsg:N" splits into three parts, so the
@@ -127,10 +128,9 @@ namespace LANVARIO.MelsaNex
                     string name = os[0].Trim();
                     if (name.Equals("numberOfLevels", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        // UInt16.Parse throws on negative or over-65535 values. The catch then
-                        // skips the remaining keys and the bounds, but fields already set stay set
-                        // because tileParams is passed by ref.
-                        tileParams.MaxLevel = UInt16.Parse(os[1].Trim());
+                        // A value that is no UInt16 (negative, over 65535) is skipped; the other
+                        // keys and the bounds are still read.
+                        if (UInt16.TryParse(os[1].Trim(), out number)) tileParams.MaxLevel = number;
                     }
                     else if (name.Equals("coordSys", StringComparison.InvariantCultureIgnoreCase))
                     {
@@ -141,11 +141,11 @@ namespace LANVARIO.MelsaNex
                     }
                     else if (name.Equals("tileWidth", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        tileParams.Width = UInt16.Parse(os[1].Trim());
+                        if (UInt16.TryParse(os[1].Trim(), out number)) tileParams.Width = number;
                     }
                     else if (name.Equals("tileHeight", StringComparison.InvariantCultureIgnoreCase))
                     {
-                        tileParams.Height = UInt16.Parse(os[1].Trim());
+                        if (UInt16.TryParse(os[1].Trim(), out number)) tileParams.Height = number;
                     }
                 }
                 // Must run after the coordSys key is applied, because the bounds are spliced into

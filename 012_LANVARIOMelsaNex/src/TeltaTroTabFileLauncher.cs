@@ -22,8 +22,16 @@ namespace LANVARIO.MelsaNex
 				 string alias = info.GetParam(TABLE_ALIAS_PARAM) as string;
 				 // No modifier opens the table with View Automatic. Shift opens a new map window
 				 // and Ctrl adds the table to the front window; holding both does both.
-				 bool ctrlDn = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
-				 bool shftDn = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
+				 bool ctrlDn = false;
+				 bool shftDn = false;
+				 try
+				 {
+					 ReadModifierKeys(out ctrlDn, out shftDn);
+				 }
+				 catch (Exception)
+				 {
+					 // A runtime without WPF has no keyboard state: no modifier is held.
+				 }
 				 bool auto = !shftDn && !ctrlDn;
 						
 				 string viewCluz = "";
@@ -60,6 +68,15 @@ namespace LANVARIO.MelsaNex
 				}
 
 				return null;
+        }
+
+        /// <summary>
+        /// Kept apart from Launch so that tables open on a runtime without WPF.
+        /// </summary>
+        static void ReadModifierKeys(out bool ctrlDn, out bool shftDn)
+        {
+            ctrlDn = Keyboard.IsKeyDown(Key.LeftCtrl) || Keyboard.IsKeyDown(Key.RightCtrl);
+            shftDn = Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift);
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Text.RegularExpressions;
 using Microsoft.Win32;
 using SchemaProviderDefinitions;
 using System.Net;
@@ -26,13 +27,14 @@ namespace LANVARIO.MelsaNex
             // Lazy initialize extension in case info has not been checked yet
             if (_extension == null)
             {
-                // The last supported extension that appears anywhere in the lowercased URL wins,
-                // so a URL containing two extensions uses the later list entry.
+                // The first supported extension that ends the path or a parameter value wins, so
+                // "x.tar.gz" gives ".gz" and a host such as "www.7zip.org" gives none.
                 foreach (string ext in FileUtilities.SUPPORTED_ARCHIVE_EXTENSIONS)
                 {
-                    if (url.ToLower().Contains(ext))
+                    if (Regex.IsMatch(url, Regex.Escape(ext) + "($|[?&#])", RegexOptions.IgnoreCase))
                     {
                         _extension = ext;
+                        break;
                     }
                 }
             }

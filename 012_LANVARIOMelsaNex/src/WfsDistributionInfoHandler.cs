@@ -53,10 +53,8 @@ namespace LANVARIO.MelsaNex
                 if (MessageBox.Show(string.Format(ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.IsFileExists"), filePath),
                                     ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.FileAlreadyExists"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
                 {
-                    // The XML definition sits next to the table with the same name; the whole path
-                    // is lowercased, and every ".tab" in it is replaced, including one inside a
-                    // folder name.
-                    tabFilePath = filePath.ToLower().Replace(".tab", ".xml");
+                    // The XML definition sits next to the table with the same name.
+                    tabFilePath = Path.ChangeExtension(filePath, ".xml");
                     this.WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
                     // Answering Yes overwrites the existing definition and registers the table
                     // again at the same path.
@@ -79,7 +77,7 @@ namespace LANVARIO.MelsaNex
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         filePath = saveFileDialog.FileName;
-                        tabFilePath = filePath.ToLower().Replace(".tab", ".xml");
+                        tabFilePath = Path.ChangeExtension(filePath, ".xml");
                         this.WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
                         InteropHelper.RegisterWFSTable(tabFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
                     }
@@ -92,7 +90,7 @@ namespace LANVARIO.MelsaNex
             }
             else
             {
-                tabFilePath = filePath.ToLower().Replace(".tab", ".xml");
+                tabFilePath = Path.ChangeExtension(filePath, ".xml");
                 WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
                 InteropHelper.RegisterWFSTable(tabFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
             }
@@ -131,10 +129,16 @@ namespace LANVARIO.MelsaNex
         /// </summary>
         private void WriteWfsFile(string xmlFilePath, IDistributionInfo info, WebServiceUrl webUrl, WfsParams wfsParams)
         {
-            // An existing file is truncated; if writing throws, the stream is not closed and the
-            // file stays locked.
-            FileStream fs = new FileStream(xmlFilePath, FileMode.Create);
-            XmlTextWriter writer = new XmlTextWriter(fs, Encoding.UTF8);
+            // An existing file is truncated; the file is closed even if writing throws.
+            using (FileStream fs = new FileStream(xmlFilePath, FileMode.Create))
+            using (XmlTextWriter writer = new XmlTextWriter(fs, Encoding.UTF8))
+            {
+                WriteWfsDefinition(writer, info, webUrl, wfsParams);
+            }
+        }
+
+        private void WriteWfsDefinition(XmlTextWriter writer, IDistributionInfo info, WebServiceUrl webUrl, WfsParams wfsParams)
+        {
             writer.Formatting = Formatting.Indented;
 
             writer.WriteStartDocument();
@@ -261,8 +265,6 @@ namespace LANVARIO.MelsaNex
             writer.WriteEndElement();
 
             writer.Flush();
-            writer.Close();
-            fs.Close();
         }
     }
 }

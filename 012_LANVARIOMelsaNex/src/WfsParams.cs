@@ -52,19 +52,27 @@ namespace LANVARIO.MelsaNex
             }
             catch (Exception ex)
             {
-                string msg = ResourceManager.GetString("LANVARIO.MelsaNex.WfsParams.GetCapabilityError") +
-                    "(" + url + ")";
-
-                MessageBox.Show(
-                    msg,
-                    CatalogServicesUI.ResourceManager.GetString("CatalogBrowser"),
-                    MessageBoxButton.OK,
-                    MessageBoxImage.Information);
+                ShowCapabilitiesError(url);
 
                 throw ex;
             }
 
             _version = webUrl.GetParamUseDefaultIfNullOrEmpty("version", DEFAULT_VERSION);
+        }
+
+        /// <summary>
+        /// Kept apart from the constructor so that the capabilities are read on a runtime without WPF.
+        /// </summary>
+        private static void ShowCapabilitiesError(string url)
+        {
+            string msg = ResourceManager.GetString("LANVARIO.MelsaNex.WfsParams.GetCapabilityError") +
+                "(" + url + ")";
+
+            MessageBox.Show(
+                msg,
+                CatalogServicesUI.ResourceManager.GetString("CatalogBrowser"),
+                MessageBoxButton.OK,
+                MessageBoxImage.Information);
         }
 
         public string Typename

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -81,9 +82,8 @@ namespace LANVARIO.MelsaNex
                     ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.FileAlreadyExists"),
 					MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
 				{
-					// Lower-cases the whole path and replaces every ".tab", so a folder containing
-					// ".tab" is changed too; the XML sits beside the table.
-					wmsFilePath = tablePath.ToLower().Replace(".tab", ".xml");
+					// The XML sits beside the table.
+					wmsFilePath = Path.ChangeExtension(tablePath, ".xml");
 					WriteWmsFile(wmsFilePath, webUrl, wmsParams);
                     InteropHelper.RegisterWMSTable(wmsFilePath, wmsParams.MapBasicCoordSys, tablePath);
 				}
@@ -98,7 +98,7 @@ namespace LANVARIO.MelsaNex
                     if(saveFileDlg.ShowDialog() == DialogResult.OK)
                     {
                         tablePath = saveFileDlg.FileName;
-                        wmsFilePath = tablePath.ToLower().Replace(".tab", ".xml");
+                        wmsFilePath = Path.ChangeExtension(tablePath, ".xml");
                         WriteWmsFile(wmsFilePath, webUrl, wmsParams);
                         InteropHelper.RegisterWMSTable(wmsFilePath, wmsParams.MapBasicCoordSys, tablePath);
                     }
@@ -110,7 +110,7 @@ namespace LANVARIO.MelsaNex
 			}
 			else
 			{
-				wmsFilePath = tablePath.ToLower().Replace(".tab", ".xml");
+				wmsFilePath = Path.ChangeExtension(tablePath, ".xml");
 				WriteWmsFile(wmsFilePath, webUrl, wmsParams);
 				InteropHelper.RegisterWMSTable(wmsFilePath, wmsParams.MapBasicCoordSys, tablePath);
 			}
@@ -145,9 +145,16 @@ namespace LANVARIO.MelsaNex
 
 		void WriteWmsFile(string xmlFilePath, WebServiceUrl webUrl, WmsParams wmsParams)
 		{
-			// Overwrites any existing file at this path.
-			FileStream fileStream = new FileStream(xmlFilePath, FileMode.Create);
-			XmlTextWriter writer = new XmlTextWriter(fileStream, Encoding.UTF8);
+			// Overwrites any existing file at this path, and closes it even if writing fails.
+			using (FileStream fileStream = new FileStream(xmlFilePath, FileMode.Create))
+			using (XmlTextWriter writer = new XmlTextWriter(fileStream, Encoding.UTF8))
+			{
+				WriteWmsDefinition(writer, webUrl, wmsParams);
+			}
+		}
+
+		void WriteWmsDefinition(XmlTextWriter writer, WebServiceUrl webUrl, WmsParams wmsParams)
+		{
 			writer.Formatting = Formatting.Indented;
 			writer.WriteStartDocument();
 			writer.WriteStartElement("MI_WMS_DEFINITION");
@@ -192,39 +199,37 @@ namespace LANVARIO.MelsaNex
 			BoundingBox bb = new BoundingBox(-180, -90, 180, 90); // Fall back Whole world default
 			writer.WriteStartElement("LatLonBoundingBox");
 			writer.WriteStartAttribute("minx");
-			// ToString uses the current culture, so a comma decimal separator can appear in the
-			// written numbers.
-			writer.WriteString(bb.LowerCornerXY.X.ToString());
+			writer.WriteString(bb.LowerCornerXY.X.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("SRS");
 			writer.WriteString(wmsParams.Srs);
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("miny");
-			writer.WriteString(bb.LowerCornerXY.Y.ToString());
+			writer.WriteString(bb.LowerCornerXY.Y.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("maxx");
-			writer.WriteString(bb.UpperCornerXY.X.ToString());
+			writer.WriteString(bb.UpperCornerXY.X.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("maxy");
-			writer.WriteString(bb.UpperCornerXY.Y.ToString());
+			writer.WriteString(bb.UpperCornerXY.Y.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteEndElement();
 			bb = wmsParams.Bbox;
 			writer.WriteStartElement("BoundingBox");
 			writer.WriteStartAttribute("minx");
-			writer.WriteString(bb.LowerCornerXY.X.ToString());
+			writer.WriteString(bb.LowerCornerXY.X.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("SRS");
 			writer.WriteString(wmsParams.Srs);
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("miny");
-			writer.WriteString(bb.LowerCornerXY.Y.ToString());
+			writer.WriteString(bb.LowerCornerXY.Y.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("maxx");
-			writer.WriteString(bb.UpperCornerXY.X.ToString());
+			writer.WriteString(bb.UpperCornerXY.X.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteStartAttribute("maxy");
-			writer.WriteString(bb.UpperCornerXY.Y.ToString());
+			writer.WriteString(bb.UpperCornerXY.Y.ToString(CultureInfo.InvariantCulture));
 			writer.WriteEndAttribute();
 			writer.WriteEndElement();
 			writer.WriteEndElement();
@@ -234,8 +239,6 @@ namespace LANVARIO.MelsaNex
 			writer.WriteEndElement();
 			writer.WriteEndDocument();
 			writer.Flush();
-			writer.Close();
-			fileStream.Close();
 		}
 	}
 
@@ -267,15 +270,9 @@ namespace LANVARIO.MelsaNex
             {
                 _mapbasicCoordSys = InteropHelper.GetCoordSysFromEPSG(_srs);
             }
-            else
-            {
-                // A non-EPSG value is passed through as if it were already a coordinate system
-                // clause.
-                _mapbasicCoordSys = _srs;
-            }
             if (String.IsNullOrEmpty(_mapbasicCoordSys))
             {
-                // Allow user to specify how to handle missing CRS/SRS 
+                // Allow user to specify how to handle a missing or non-EPSG CRS/SRS (e.g. CRS:84)
                 string epsgCode = "-1";
                 // Repeats until the chosen coordinate system has an EPSG code, because the
                 // definition file needs an SRS.
