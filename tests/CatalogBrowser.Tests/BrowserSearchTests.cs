@@ -11,20 +11,6 @@ namespace CatalogBrowser.Tests
 {
     public class BrowserSearchTests
     {
-        private static XmlDocument WriteFilter(IFilter filter)
-        {
-            StringWriter text = new StringWriter();
-            using (XmlWriter w = XmlWriter.Create(text))
-            {
-                w.WriteStartElement("ogc", "Filter", "http://www.opengis.net/ogc");
-                FilterWriter.Write(filter, w);
-                w.WriteEndElement();
-            }
-            XmlDocument doc = new XmlDocument();
-            doc.LoadXml(text.ToString());
-            return doc;
-        }
-
         [Fact]
         public void SearchCriteriaBecomeOneFilterOnTheSemanticsFields()
         {
@@ -44,7 +30,7 @@ namespace CatalogBrowser.Tests
             criteria.MapperWindowInfo = new MapperWindowInfo(7, "Map1") { BBox = new WGS84BoundingBox(-10, 40, 5, 52) };
             criteria.SpatialOperator = SpatialOperatorSelectableEnum.within;
 
-            XmlDocument doc = WriteFilter(criteria.CreateFilter());
+            XmlDocument doc = OgcFilterTests.WriteFilter(criteria.CreateFilter());
             XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
             XmlNode and = doc.SelectSingleNode("/ogc:Filter/ogc:And", ns);
@@ -59,7 +45,7 @@ namespace CatalogBrowser.Tests
             criteria.TextSemantics.Clear();
             criteria.DateFrom = null;
             criteria.MapperWindowInfo = null;
-            Assert.Equal("AnyText", WriteFilter(criteria.CreateFilter()).SelectSingleNode("//ogc:PropertyName", ns).InnerText);
+            Assert.Equal("AnyText", OgcFilterTests.WriteFilter(criteria.CreateFilter()).SelectSingleNode("//ogc:PropertyName", ns).InnerText);
         }
     }
 }

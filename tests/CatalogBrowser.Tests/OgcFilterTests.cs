@@ -12,7 +12,7 @@ namespace CatalogBrowser.Tests
 
     public class OgcFilterTests
     {
-        private static XmlDocument WriteFilter(IFilter filter)
+        internal static XmlDocument WriteFilter(IFilter filter)
         {
             StringWriter text = new StringWriter();
             using (XmlWriter w = XmlWriter.Create(text))
