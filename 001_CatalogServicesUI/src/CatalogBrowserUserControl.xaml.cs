@@ -28,7 +28,6 @@ namespace CatalogServicesUI
         {
             InitializeComponent();
             UpdateMapperList(new List<MapperWindowInfo>());
-            filterPanel.comboBoxMapWindows.SelectionChanged += comboBoxMapWindows_SelectionChanged;
         }
 
         #region Host interface
@@ -375,7 +374,7 @@ namespace CatalogServicesUI
 
         /// <summary>
         /// The record in full (element set full, in its detail output schema) from its catalog;
-        /// the record itself when it has no identifier or the catalog does not give it.
+        /// the record viewed again from its own XML when it has no identifier or the catalog does not give it.
         /// </summary>
         public static IRecordViewer GetDetailRecord(Discovery discovery, IRecordViewer record, out string status)
         {
@@ -383,7 +382,7 @@ namespace CatalogServicesUI
             if (record == null || string.IsNullOrEmpty(record.ID))
             {
                 status = Properties.Resources.CBUC_NOIDENTIFIERRECORD;
-                return record;
+                return ViewAgain(record);
             }
             try
             {
@@ -392,7 +391,7 @@ namespace CatalogServicesUI
                 if (response.Records.Count == 0)
                 {
                     status = Properties.Resources.CBUC_NODETAILEDRECORD;
-                    return record;
+                    return ViewAgain(record);
                 }
                 IRecordViewer detail = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), response.Records[0].RawValue, record.SchemaInfo);
                 detail.CatalogServer = record.CatalogServer;
@@ -403,8 +402,27 @@ namespace CatalogServicesUI
             catch (Exception ex)
             {
                 status = Properties.Resources.CBUC_NODETAILEDRECORD + " " + ex.Message;
-                return record;
+                return ViewAgain(record);
             }
+        }
+
+        /// <summary>
+        /// The record in a viewer of its own, made again from its XML: a results row already holds
+        /// the record's own control, and the record window cannot take it as its content.
+        /// </summary>
+        private static IRecordViewer ViewAgain(IRecordViewer record)
+        {
+            if (record == null)
+            {
+                return null;
+            }
+            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), record.RawValue, record.SchemaInfo);
+            if (viewer != null)
+            {
+                viewer.CatalogServer = record.CatalogServer;
+                viewer.DetailOutputSchema = record.DetailOutputSchema;
+            }
+            return viewer;
         }
 
         /// <summary>

@@ -26,6 +26,8 @@ namespace CatalogServicesUI
         private RecordDetailWindow()
         {
             InitializeComponent();
+            // The catalog's web editor ends its session by raising CloseEvent: back to the record, as Cancel edit does.
+            AddHandler(SchemaProviderCommon.BrowserUserControl.CloseEvent, new RoutedEventHandler(buttonCancelEdit_Click));
             if (s_position.Width > 0 && s_position.Height > 0)
             {
                 WindowStartupLocation = WindowStartupLocation.Manual;

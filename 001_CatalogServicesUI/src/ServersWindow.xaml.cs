@@ -96,7 +96,7 @@ namespace CatalogServicesUI
                     server.Url = textBoxUrl.Text.Trim();
                 }
                 _modified = true;
-                listViewServers.Items.Refresh();
+                PutBack(server);
             }
         }
 
@@ -139,6 +139,17 @@ namespace CatalogServicesUI
             }
             _modified = true;
             listViewServers.Items.Refresh();
+            PutBack(selected);
+        }
+
+        /// <summary>
+        /// A server changed in place raises no CollectionChanged; put back at its index, it does,
+        /// and the host rebuilds its menus from the list.
+        /// </summary>
+        private void PutBack(Server server)
+        {
+            _servers[_servers.IndexOf(server)] = server;
+            listViewServers.SelectedItem = server;
         }
 
         private void buttonTestUrl_Click(object sender, RoutedEventArgs e)

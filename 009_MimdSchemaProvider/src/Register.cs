@@ -24,14 +24,41 @@ namespace MimdSchemaProvider
     }
 
     /// <summary>
-    /// Offers MimdEditFull for a record whose root is mimd:Metadata. Viewing is left to the other
-    /// providers and the default viewer.
+    /// Offers MimdEditFull for a record whose root is mimd:Metadata: read-only in the full view,
+    /// editable as its editor. Brief and summary rows are left to the default viewer.
     /// </summary>
     class MimdSchemaViewerProvider : ISchemaViewerProvider
     {
+        /// <summary>
+        /// The full view carries the record's identifier and bounding box, so the record can be
+        /// fetched again, deleted and drawn on the map.
+        /// </summary>
         public IRecordViewer GetViewerForRecord(string viewName, string xmlRecord, ISchemaInfo schemaInfo)
         {
-            return null;
+            if (!string.Equals(viewName, "full", System.StringComparison.OrdinalIgnoreCase))
+            {
+                return null;
+            }
+            MimdSchema mimd = ReadRecord(xmlRecord);
+            if (mimd == null)
+            {
+                return null;
+            }
+
+            SchemaViewerBase viewer = new SchemaViewerBase();
+            viewer.RawValue = xmlRecord;
+            viewer.ViewName = viewName;
+            viewer.OutputSchema = MimdSchema.MIMD_NAMESPACE;
+            viewer.SchemaInfo = schemaInfo;
+            viewer.ID = mimd.Identifier;
+            viewer.BoundingBox = new LANVARIO.Ogc.Ows.BoundingBox((double)mimd.BoundingBox.WestBoundLongitude, (double)mimd.BoundingBox.SouthBoundLatitude,
+                                                                  (double)mimd.BoundingBox.EastBoundLongitude, (double)mimd.BoundingBox.NorthBoundLatitude);
+
+            MimdEditFull view = new MimdEditFull();
+            view.Tag = mimd;
+            view.IsEnabled = false;
+            viewer.UserControl = view;
+            return viewer;
         }
 
         /// <summary>
