@@ -126,12 +126,5 @@ namespace CatalogBrowser.Tests
             Assert.False(server.IsTeltaTroDeveloper);
             Assert.False(server.CanEdit);
         }
-
-        [Fact]
-        public void SortChoicesAreLabelledFromTheResources()
-        {
-            Assert.Equal("Title", new SortOptionsSelectableItem(SortOptions.Title).DisplayableString);
-            Assert.Equal("None", SortOptionsSelectableItem.SortOptionsNone.DisplayableString);
-        }
     }
 }

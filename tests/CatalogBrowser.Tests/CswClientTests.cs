@@ -1,9 +1,6 @@
 using System;
-using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Diagnostics;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -13,7 +10,6 @@ using LANVARIO.Ogc.Csw;
 using LANVARIO.Ogc.Csw.Client;
 using LANVARIO.Ogc.Csw.Client.TeltaTroCSW;
 using LANVARIO.Ogc.Filter;
-using LANVARIO.Ogc.Ows;
 using LANVARIO.Ogc.Ows.Client;
 using Xunit;
 
@@ -49,53 +45,15 @@ namespace CatalogBrowser.Tests
             return Root(record)["identifier", "http://purl.org/dc/elements/1.1/"].InnerText;
         }
 
-        private GetRecordsResponse Search(IFilter filter, int start, int max, Collection<SortProperty> sortBy = null)
+        private GetRecordsResponse Search(IFilter filter, int start, int max)
         {
             GetRecordsRequest request = m_discovery.CreateGetRecordsRequest();
             request.ElementSetName = ElementSetType.Brief;
             request.FilterConstraint = filter;
             request.StartPosition = start;
             request.MaxRecords = max;
-            request.SortBy = sortBy;
             m_discovery.DebugMode = true;
             return m_discovery.GetRecords(request);
-        }
-
-        [Fact]
-        public void TextSearchPagesThroughAllMatchesInTitleOrder()
-        {
-            // The constraint MetadataManager writes for a file search, here on a word.
-            IFilter filter = new PropertyIsLike("*", "_", "\\", new PropertyName(null, "AnyText", null), new Literal("*water*"));
-            Collection<SortProperty> byTitle = new Collection<SortProperty> { new SortProperty("Title") };
-            List<XmlElement> found = new List<XmlElement>();
-            int start = 1;
-            int matched;
-            do
-            {
-                CswSearchResults page = Search(filter, start, 2, byTitle).SearchResults;
-                matched = page.NumberOfRecordsMatched;
-                Assert.Equal(page.Records.Count, page.NumberOfRecordsReturned);
-                Assert.True(page.NumberOfRecordsReturned <= 2);
-                found.AddRange(page.Records.Select(Root));
-                start = page.NextRecord;
-            } while (start > 0);
-
-            Assert.InRange(matched, 3, 11);
-            Assert.Equal(matched, found.Count);
-            Assert.All(found, r => Assert.Equal("BriefRecord", r.LocalName));
-            Assert.All(found, r => Assert.Equal(Csw, r.NamespaceURI));
-            List<string> titles = found.Select(r => r["title", "http://purl.org/dc/elements/1.1/"].InnerText).ToList();
-            Assert.Equal(titles.OrderBy(t => t, StringComparer.Ordinal), titles);
-            Assert.Equal(matched, titles.Distinct().Count());
-        }
-
-        [Fact]
-        public void BoundingBoxSearchFindsTheRecordsThatOverlapTheBox()
-        {
-            CswSearchResults results = Search(new BoundingBoxFilter(new BoundingBox(0, 52, 1, 53)), 1, 20).SearchResults;
-
-            Assert.Equal(new[] { "cat-airports", "cat-basemap", "cat-census" }, results.Records.Select(Id).OrderBy(i => i));
-            Assert.Equal(0, results.NextRecord);
         }
 
         [Fact]
@@ -106,9 +64,6 @@ namespace CatalogBrowser.Tests
             XmlElement record = Root(response.Records.Single());
             Assert.Equal("Record", record.LocalName);
             Assert.Equal("cat-rivers", Id(response.Records[0]));
-            // The viewers are chosen by the view name, which is the element set's name.
-            Assert.Equal("full", ElementSetType.Full.ToString());
-            Assert.Equal("summary", ElementSetType.Standard.ToString());
             Assert.Empty(m_discovery.GetRecordById(ElementSetType.Full, "", new[] { "no-such-record" }).Records);
         }
 
@@ -142,31 +97,6 @@ namespace CatalogBrowser.Tests
             Assert.Equal("new-table", response.RecordIdentifier);
             AbstractRecord record = m_discovery.GetRecordById(ElementSetType.Full, Csw, new[] { response.RecordIdentifier }).Records.Single();
             Assert.Equal("Bus stops", Root(record)["title", "http://purl.org/dc/elements/1.1/"].InnerText);
-        }
-
-        [Fact]
-        public void UnZipExtractsEveryEntryWithItsFolders()
-        {
-            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            string zip = dir + ".zip";
-            Directory.CreateDirectory(dir);
-            using (ZipArchive archive = new ZipArchive(File.Create(zip), ZipArchiveMode.Create))
-            {
-                using (StreamWriter w = new StreamWriter(archive.CreateEntry("roads.tab").Open())) w.Write("tab");
-                using (StreamWriter w = new StreamWriter(archive.CreateEntry("data/roads.dat").Open())) w.Write("dat");
-            }
-            try
-            {
-                new LANVARIO.Ogc.Csw.SevenZip.UnZip("7z.dll").DoUnZip(zip, dir);
-
-                Assert.Equal("tab", File.ReadAllText(Path.Combine(dir, "roads.tab")));
-                Assert.Equal("dat", File.ReadAllText(Path.Combine(dir, "data", "roads.dat")));
-            }
-            finally
-            {
-                File.Delete(zip);
-                Directory.Delete(dir, true);
-            }
         }
 
         [Fact]

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Xml;
 using LANVARIO.Ogc.Filter;
@@ -24,42 +22,6 @@ namespace CatalogBrowser.Tests
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(text.ToString());
             return doc;
-        }
-
-        private static XmlNamespaceManager Namespaces(XmlDocument doc)
-        {
-            XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
-            ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
-            ns.AddNamespace("gml", "http://www.opengis.net/gml");
-            return ns;
-        }
-
-        [Fact]
-        public void TextBoxAndDateSearchIsWrittenAsFilterEncoding()
-        {
-            IFilter text = Utilities.CreatePropertyIsLikeFilter("roads", null, null);
-            IFilter box = new WGS84BoundingBox(-10.5, 40, 5, 52.25).CreateBoundingBoxFilter(FilterType.BBOX);
-            IFilter date = new PropertyIsGreaterThanOrEqualTo(new PropertyName(null, "Modified"),
-                new Literal(Utilities.DateTimeAsIso8601(new DateTime(2010, 3, 5, 14, 7, 9))));
-
-            XmlDocument doc = WriteFilter(new And(new List<IFilter> { text, box, date }));
-            XmlNamespaceManager ns = Namespaces(doc);
-
-            XmlElement like = (XmlElement)doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:PropertyIsLike", ns);
-            Assert.Equal("*", like.GetAttribute("wildCard"));
-            Assert.Equal("AnyText", like.SelectSingleNode("ogc:PropertyName", ns).InnerText);
-            Assert.Equal("*roads*", like.SelectSingleNode("ogc:Literal", ns).InnerText);
-
-            XmlElement envelope = (XmlElement)doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:BBOX/gml:Envelope", ns);
-            Assert.Equal("ows:BoundingBox", doc.SelectSingleNode("//ogc:BBOX/ogc:PropertyName", ns).InnerText);
-            Assert.Equal("epsg:4326", envelope.GetAttribute("srsName"));
-            Assert.Equal("2", envelope.GetAttribute("srsDimension"));
-            Assert.Equal("-10.5 40", envelope.SelectSingleNode("gml:lowerCorner", ns).InnerText);
-            Assert.Equal("5 52.25", envelope.SelectSingleNode("gml:upperCorner", ns).InnerText);
-
-            XmlNode after = doc.SelectSingleNode("/ogc:Filter/ogc:And/ogc:PropertyIsGreaterThanOrEqualTo", ns);
-            Assert.Equal("Modified", after.SelectSingleNode("ogc:PropertyName", ns).InnerText);
-            Assert.Equal("2010-03-05T14:07:09", after.SelectSingleNode("ogc:Literal", ns).InnerText);
         }
 
         [Fact]

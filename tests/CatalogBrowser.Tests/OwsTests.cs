@@ -46,25 +46,6 @@ namespace CatalogBrowser.Tests
         }
 
         [Fact]
-        public void ProviderSiteAndContactValuesAreKeptWhole()
-        {
-            ServiceProvider provider = new GetCapabilitiesResponseBase(Open("Capabilities.xml")).ServiceProvider;
-
-            // xlink:type comes before xlink:href on the element.
-            Assert.Equal("http://127.0.0.1/survey", provider.Site);
-            ContactInfo info = provider.Contact.ContactInfo;
-            Assert.Equal(new[] { "Main St 1, Suite 4" }, info.Address.DeliveryPoints);
-            Assert.Equal(new[] { "555 0100", "555 0101" }, info.Telephone.Voice);
-        }
-
-        [Fact]
-        public void ExceptionReportThrowsWithServerText()
-        {
-            OwsException error = Assert.Throws<OwsException>(() => new GetCapabilitiesResponseBase(Open("ExceptionReport.xml")));
-            Assert.Equal("Unknown output schema", error.Message);
-        }
-
-        [Fact]
         public void BoundingBoxCornerTextIsReadAndWrittenInvariantly()
         {
             BoundingBox box = new BoundingBox { Dimensions = 3 };

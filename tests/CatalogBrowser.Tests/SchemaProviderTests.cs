@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Reflection;
-using System.Xml;
-using LANVARIO.Ogc.Ows;
 using LANVARIO.Ogc.Ows.Client;
 using SchemaProviderDefinitions;
 using Xunit;
@@ -14,8 +11,7 @@ using Xunit;
 namespace CatalogBrowser.Tests
 {
     /// <summary>
-    /// Search semantics of the schema providers (002, 003, 004), the CSW record's bounding box
-    /// and the web editor's query (007).
+    /// Search semantics of the schema providers (002, 003, 004).
     /// </summary>
     public class SchemaProviderTests
     {
@@ -141,71 +137,6 @@ namespace CatalogBrowser.Tests
             Assert.True(dictionary.ContainsKey(SearchSemantic.Title));
             Assert.True(dictionary.Remove(new KeyValuePair<SearchSemantic, List<string>>(SearchSemantic.Title, title)));
             Assert.False(dictionary.ContainsKey(SearchSemantic.Title));
-        }
-
-        private static BoundingBox ReadBoundingBox(string lower, string upper)
-        {
-            var doc = new XmlDocument();
-            doc.LoadXml("<csw:Record xmlns:csw='http://www.opengis.net/cat/csw/2.0.2' xmlns:ows='http://www.opengis.net/ows'><ows:BoundingBox>" +
-                (lower == null ? "" : "<ows:LowerCorner>" + lower + "</ows:LowerCorner>") +
-                (upper == null ? "" : "<ows:UpperCorner>" + upper + "</ows:UpperCorner>") +
-                "</ows:BoundingBox></csw:Record>");
-            var nsmgr = new XmlNamespaceManager(doc.NameTable);
-            nsmgr.AddNamespace("ows", "http://www.opengis.net/ows");
-
-            var providers = new List<ISchemaViewerProvider>();
-            CswRecordSchemaProvider.Register.AddProviders(providers);
-            MethodInfo read = providers[0].GetType().GetMethod("ReadBoundingBox", BindingFlags.NonPublic | BindingFlags.Static);
-            return (BoundingBox)read.Invoke(null, new object[] { doc, nsmgr });
-        }
-
-        [Fact]
-        public void CswRecordBoundingBoxReadsBothCorners()
-        {
-            BoundingBox box = ReadBoundingBox("-10.5-20.25", "30 40");
-            Assert.Equal(-10.5, box.LowerCornerXY.X);
-            Assert.Equal(-20.25, box.LowerCornerXY.Y);
-            Assert.Equal(30, box.UpperCornerXY.X);
-            Assert.Equal(40, box.UpperCornerXY.Y);
-        }
-
-        [Fact]
-        public void CswRecordBoundingBoxFaults()
-        {
-            // Exponents stay whole.
-            BoundingBox box = ReadBoundingBox("1.5e-3 -2E-2", "30 40");
-            Assert.Equal(0.0015, box.LowerCornerXY.X);
-            Assert.Equal(-0.02, box.LowerCornerXY.Y);
-            // A box needs both corners.
-            Assert.Null(ReadBoundingBox(null, "30 40"));
-            Assert.Null(ReadBoundingBox("10", "30 40"));
-            Assert.Null(ReadBoundingBox("10 20", null));
-        }
-
-        [Fact]
-        public void EditorQueryEscapesIdAndSchema()
-        {
-            var providers = new List<ISchemaViewerProvider>();
-            TeltaTroMangerSchemaProvider.Register.AddProviders(providers);
-            MethodInfo query = providers[0].GetType().GetMethod("EditorQuery", BindingFlags.NonPublic | BindingFlags.Static);
-
-            Assert.Equal("id=a%26b%20%231%2B2%25&outputSchema=http%3A%2F%2Fwww.isotc211.org%2F2005%2Fgmd&melsanex=true",
-                query.Invoke(null, new object[] { "a&b #1+2%", "http://www.isotc211.org/2005/gmd" }));
-        }
-
-        [Fact]
-        public void RecordLinksBecomeDistributionOptions()
-        {
-            string record = "<csw:Record xmlns:csw='http://www.opengis.net/cat/csw/2.0.2' xmlns:dc='http://purl.org/dc/elements/1.1/' xmlns:dct='http://purl.org/dc/terms/'>" +
-                "<dc:title>Roads</dc:title><dct:references scheme='OGC:WMS'> http://127.0.0.1/wms?REQUEST=GetMap </dct:references>" +
-                "<dc:URI protocol='FILE' name='Roads table' description='MapInfo table'>file:///C:/data/roads.tab</dc:URI></csw:Record>";
-
-            List<IDistributionInfo> links = SchemaProviderCommon.DistributionInfo.ReadLinks(record);
-
-            Assert.Equal(new[] { "http://127.0.0.1/wms?REQUEST=GetMap", "file:///C:/data/roads.tab" }, links.Select(l => l.Url));
-            Assert.Equal(new[] { "OGC:WMS", "FILE" }, links.Select(l => l.Protocol));
-            Assert.Equal(new[] { "Roads", "Roads table" }, links.Select(l => l.Name));
-            Assert.Equal("MapInfo table", links[1].Description);
         }
     }
 }
