@@ -236,8 +236,8 @@ namespace CatalogServicesUI
                 {
                     try
                     {
-                        // CancelAsync only sets a flag that GetRecords never polls. Aborting the
-                        // worker thread is what actually interrupts a blocking request.
+                        // GetRecords checks CancelAsync's flag only before it sends its request.
+                        // Aborting the worker thread is what interrupts a blocking request.
                         _mThread.Abort();
                         _mThread = null;
                     }

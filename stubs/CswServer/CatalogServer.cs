@@ -187,9 +187,9 @@ namespace CswServer
                 case "GetCapabilities":
                     return Capabilities();
                 case "GetRecordById":
-                    if (body == null)
-                        return RecordsById((request.QueryString["id"] ?? "").Split(','), request.QueryString["ElementSetName"], request.QueryString["outputSchema"]);
-                    return RecordsById(body.Elements(Csw + "Id").Select(e => e.Value), (string)body.Element(Csw + "ElementSetName"), (string)body.Attribute("outputSchema"));
+                    if (body != null)
+                        return RecordsById(body.Elements(Csw + "Id").Select(e => e.Value), (string)body.Element(Csw + "ElementSetName"), (string)body.Attribute("outputSchema"));
+                    break;
                 case "GetRecords":
                     if (body != null)
                         return GetRecords(body);
@@ -211,7 +211,7 @@ namespace CswServer
         private XElement Capabilities()
         {
             XElement getRecords = Operation("GetRecords", false,
-                Parameter("resultType", "hits", "results"),
+                Parameter("resultType", "results"),
                 Parameter("outputSchema", Csw.NamespaceName),
                 Parameter("typeNames", "csw:Record"),
                 Parameter("ElementSetName", "brief", "summary", "full"),
@@ -231,22 +231,13 @@ namespace CswServer
                 new XElement(Ows + "OperationsMetadata",
                     Operation("GetCapabilities", true),
                     getRecords,
-                    Operation("GetRecordById", true,
+                    Operation("GetRecordById", false,
                         Parameter("outputSchema", Csw.NamespaceName),
                         Parameter("ElementSetName", "brief", "summary", "full")),
                     Operation("Transaction", false),
                     Operation("LANVARIO.InsertMIMDMetadata", false, Parameter("targetSchema", Csw.NamespaceName)),
                     Parameter("service", "CSW"),
-                    Parameter("version", "2.0.2")),
-                new XElement(Ogc + "Filter_Capabilities",
-                    new XElement(Ogc + "Spatial_Capabilities",
-                        new XElement(Ogc + "GeometryOperands", new XElement(Ogc + "GeometryOperand", "gml:Envelope")),
-                        new XElement(Ogc + "SpatialOperators", new XElement(Ogc + "SpatialOperator", new XAttribute("name", "BBOX")))),
-                    new XElement(Ogc + "Scalar_Capabilities",
-                        new XElement(Ogc + "LogicalOperators"),
-                        new XElement(Ogc + "ComparisonOperators",
-                            new[] { "EqualTo", "NotEqualTo", "LessThan", "GreaterThan", "LessThanEqualTo", "GreaterThanEqualTo", "Like" }
-                                .Select(c => new XElement(Ogc + "ComparisonOperator", c))))));
+                    Parameter("version", "2.0.2")));
         }
 
         private XElement Operation(string name, bool get, params XElement[] parameters)
@@ -265,9 +256,6 @@ namespace CswServer
 
         private XElement GetRecords(XElement request)
         {
-            string resultType = (string)request.Attribute("resultType") ?? "hits";
-            if (resultType != "results" && resultType != "hits")
-                throw new CswException("InvalidParameterValue", "resultType", "resultType must be results or hits");
             CheckOutputSchema((string)request.Attribute("outputSchema"));
             int start = Number(request, "startPosition", 1, 1);
             int max = Number(request, "maxRecords", 10, 0);
@@ -291,7 +279,7 @@ namespace CswServer
             {
                 matched = RecordFilter.Sort(_records.Where(r => filter == null || RecordFilter.Matches(filter, r)), query.Element(Ogc + "SortBy")).ToList();
             }
-            int returned = resultType == "hits" ? 0 : Math.Max(0, Math.Min(max, matched.Count - start + 1));
+            int returned = Math.Max(0, Math.Min(max, matched.Count - start + 1));
             int next = start + returned > matched.Count ? 0 : start + returned;
 
             return Root(Csw + "GetRecordsResponse", new XAttribute("version", "2.0.2"),

@@ -25,7 +25,8 @@ namespace CswServer
         }
 
         /// <summary>
-        /// Orders the records by each ogc:SortProperty in turn; dates and numbers compare by value.
+        /// Orders the records by each ogc:SortProperty in turn, ascending; dates and numbers compare
+        /// by value.
         /// </summary>
         public static IEnumerable<XElement> Sort(IEnumerable<XElement> records, XElement sortBy)
         {
@@ -34,12 +35,8 @@ namespace CswServer
             foreach (XElement property in sortBy == null ? Enumerable.Empty<XElement>() : sortBy.Elements(Ogc + "SortProperty"))
             {
                 string name = (string)property.Element(Ogc + "PropertyName") ?? "";
-                bool descending = ((string)property.Element(Ogc + "SortOrder") ?? "ASC").Trim() == "DESC";
                 Func<XElement, string> key = r => Values(r, name).FirstOrDefault() ?? "";
-                if (ordered == null)
-                    ordered = descending ? records.OrderByDescending(key, comparer) : records.OrderBy(key, comparer);
-                else
-                    ordered = descending ? ordered.ThenByDescending(key, comparer) : ordered.ThenBy(key, comparer);
+                ordered = ordered == null ? records.OrderBy(key, comparer) : ordered.ThenBy(key, comparer);
             }
             return ordered ?? records;
         }
@@ -164,38 +161,27 @@ namespace CswServer
         {
             XElement geometry = op.Elements().FirstOrDefault(e => e.Name.Namespace == Gml);
             if (geometry == null)
-                throw new CswException("MissingParameterValue", "BBOX", "BBOX needs a gml:Envelope or gml:Box");
-            double[] box = Bounds(geometry.Descendants().Where(e => !e.HasElements)
-                .SelectMany(e => e.Name.LocalName == "coordinates" ? e.Value.Trim().Split(new[] { ' ', '\t', '\n', '\r' }, StringSplitOptions.RemoveEmptyEntries)
-                                                                  : new[] { e.Value.Trim() })
-                .ToList(), geometry.Descendants(Gml + "coord").Any());
+                throw new CswException("MissingParameterValue", "BBOX", "BBOX needs a gml:Envelope");
+            double[] box = Bounds(geometry.Descendants().Where(e => !e.HasElements).Select(e => e.Value.Trim()).ToList());
             if (box == null)
                 throw new CswException("InvalidParameterValue", "BBOX", "The envelope has no two corners");
 
             XElement own = record.Element(Ows + "WGS84BoundingBox") ?? record.Element(Ows + "BoundingBox");
             if (own == null)
                 return false;
-            double[] recordBox = Bounds(own.Elements().Select(e => e.Value.Trim()).ToList(), false);
+            double[] recordBox = Bounds(own.Elements().Select(e => e.Value.Trim()).ToList());
             return recordBox != null && recordBox[0] <= box[2] && recordBox[2] >= box[0] && recordBox[1] <= box[3] && recordBox[3] >= box[1];
         }
 
-        // Points come as "x y" (corners), "x,y" (gml:coordinates) or X and Y apart (gml:coord).
-        private static double[] Bounds(List<string> texts, bool separateXY)
+        // Points come as "x y" (corners).
+        private static double[] Bounds(List<string> texts)
         {
             List<double[]> points = new List<double[]>();
-            if (separateXY)
+            foreach (string text in texts)
             {
-                for (int i = 0; i + 1 < texts.Count; i += 2)
-                    points.Add(new[] { Number(texts[i]), Number(texts[i + 1]) });
-            }
-            else
-            {
-                foreach (string text in texts)
-                {
-                    string[] xy = text.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                    if (xy.Length >= 2)
-                        points.Add(new[] { Number(xy[0]), Number(xy[1]) });
-                }
+                string[] xy = text.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if (xy.Length >= 2)
+                    points.Add(new[] { Number(xy[0]), Number(xy[1]) });
             }
             if (points.Count < 2)
                 return null;

@@ -1,7 +1,6 @@
 // Stands in for the host application's API: its COM interfaces to the running MapBasic
 // applications and their globals, with plain holders that implement them.
 using System.Collections;
-using System.Collections.Generic;
 
 namespace TeltaTro
 {
@@ -33,13 +32,12 @@ namespace TeltaTro
     }
 
     /// <summary>
-    /// A running MapBasic application: its globals, and the commands given to Do, oldest first.
+    /// A running MapBasic application, with no globals set. Its MBX is not here, so a command given
+    /// to Do runs nothing.
     /// </summary>
     public class MapBasicApplication : DMapBasicApplication, IMapBasicApplication
     {
         private readonly string _name;
-        private readonly List<MBGlobal> _globals = new List<MBGlobal>();
-        private readonly List<string> _commands = new List<string>();
 
         public MapBasicApplication(string name)
         {
@@ -51,41 +49,13 @@ namespace TeltaTro
             get { return _name; }
         }
 
-        public List<MBGlobal> MBGlobals
+        public IEnumerable MBGlobals
         {
-            get { return _globals; }
-        }
-
-        IEnumerable IMapBasicApplication.MBGlobals
-        {
-            get { return _globals; }
-        }
-
-        public List<string> Commands
-        {
-            get { return _commands; }
+            get { return new DMBGlobal[0]; }
         }
 
         public void Do(string stmt)
         {
-            _commands.Add(stmt);
         }
-    }
-
-    public class MBGlobal : DMBGlobal, IMBGlobal
-    {
-        private readonly string _name;
-
-        public MBGlobal(string name)
-        {
-            _name = name;
-        }
-
-        public string Name
-        {
-            get { return _name; }
-        }
-
-        public string Value { get; set; }
     }
 }

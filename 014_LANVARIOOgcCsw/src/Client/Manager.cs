@@ -25,9 +25,6 @@ namespace LANVARIO.Ogc.Csw.Client
         /// </summary>
         public int DeleteByFilter(ProtocolMethod method, params IFilter[] filters)
         {
-            if (method != ProtocolMethod.Post)
-                throw new NotSupportedException(method + " is not offered for Transaction; use Post");
-
             using (WebResponse response = m_discovery.Send("Transaction", null, w =>
                 {
                     w.WriteStartElement("csw", "Transaction", Discovery.CswNamespace);
