@@ -109,8 +109,32 @@ namespace CatalogServicesUI
             MenuItem item = new MenuItem();
             item.Header = header;
             item.ToolTip = info.Url;
-            item.Click += delegate { launcher.LaunchUrl(info, record, saveOnly); };
+            item.Click += new LaunchAction(info, record, launcher, saveOnly).Click;
             menu.Items.Add(item);
+        }
+
+        /// <summary>
+        /// Launches one link of a record when its menu item is clicked.
+        /// </summary>
+        private class LaunchAction
+        {
+            private IDistributionInfo _info;
+            private IRecordViewer _record;
+            private IDistributionInfoLauncher _launcher;
+            private bool _saveOnly;
+
+            public LaunchAction(IDistributionInfo info, IRecordViewer record, IDistributionInfoLauncher launcher, bool saveOnly)
+            {
+                _info = info;
+                _record = record;
+                _launcher = launcher;
+                _saveOnly = saveOnly;
+            }
+
+            public void Click(object sender, RoutedEventArgs e)
+            {
+                _launcher.LaunchUrl(_info, _record, _saveOnly);
+            }
         }
     }
 }

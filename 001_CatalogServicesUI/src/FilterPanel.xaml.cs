@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using LANVARIO.Ogc.Csw;
@@ -74,7 +73,11 @@ namespace CatalogServicesUI
                     typeNames.AddRange(service.OperationParameterValues(operation, "typeNames"));
                     if (operation != null)
                     {
-                        _isoQueryables = operation.Constraints.FirstOrDefault(c => c.Name == "SupportedISOQueryables");
+                        foreach (NamedWithValues constraint in operation.Constraints)
+                        {
+                            if (_isoQueryables == null && constraint.Name == "SupportedISOQueryables")
+                                _isoQueryables = constraint;
+                        }
                     }
                 }
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.Linq;
 using LANVARIO.Ogc.Csw;
 using LANVARIO.Ogc.Csw.Client;
 using LANVARIO.Ogc.Filter;
@@ -125,21 +124,26 @@ namespace CatalogServicesUI
                 List<string> fields = Fields(TextSemantics);
                 if (fields.Count == 0)
                     fields.Add(null);
-                AddPart(parts, fields.Select(field => FilterUtilities.CreatePropertyIsLikeFilter(SearchText, field, namespaces)));
+                List<IFilter> likes = new List<IFilter>();
+                foreach (string field in fields)
+                    likes.Add(FilterUtilities.CreatePropertyIsLikeFilter(SearchText, field, namespaces));
+                AddPart(parts, likes);
             }
 
             List<string> dateFields = Fields(new SearchSemantic[] { DateSemantic });
             if (dateFields.Count > 0 && (DateFrom.HasValue || DateTo.HasValue))
             {
-                AddPart(parts, dateFields.Select(field =>
+                List<IFilter> dates = new List<IFilter>();
+                foreach (string field in dateFields)
                 {
                     List<IFilter> limits = new List<IFilter>();
                     if (DateFrom.HasValue)
                         limits.Add(FilterUtilities.ParsePropertyFilterString(FilterUtilities.DateTimeAsIso8601(DateFrom.Value.Date), field, FilterType.PropertyIsGreaterThanOrEqualTo, namespaces));
                     if (DateTo.HasValue)
                         limits.Add(FilterUtilities.ParsePropertyFilterString(FilterUtilities.DateTimeAsIso8601(DateTo.Value.Date.AddDays(1).AddSeconds(-1)), field, FilterType.PropertyIsLessThanOrEqualTo, namespaces));
-                    return limits.Count == 1 ? limits[0] : new And(limits);
-                }));
+                    dates.Add(limits.Count == 1 ? limits[0] : new And(limits));
+                }
+                AddPart(parts, dates);
             }
 
             if (MapperWindowInfo != null && MapperWindowInfo.BBox != null)
@@ -161,7 +165,13 @@ namespace CatalogServicesUI
             {
                 List<string> semanticFields;
                 if (Semantics != null && Semantics.TryGetValue(semantic, out semanticFields) && semanticFields != null)
-                    fields.AddRange(semanticFields.Where(field => !fields.Contains(field)));
+                {
+                    foreach (string field in semanticFields)
+                    {
+                        if (!fields.Contains(field))
+                            fields.Add(field);
+                    }
+                }
             }
             return fields;
         }
@@ -169,9 +179,14 @@ namespace CatalogServicesUI
         /// <summary>
         /// Adds the alternatives of one criterion, joined by Or when there are several.
         /// </summary>
-        private static void AddPart(List<IFilter> parts, IEnumerable<IFilter> alternatives)
+        private static void AddPart(List<IFilter> parts, List<IFilter> alternatives)
         {
-            List<IFilter> list = alternatives.Where(filter => filter != null).ToList();
+            List<IFilter> list = new List<IFilter>();
+            foreach (IFilter filter in alternatives)
+            {
+                if (filter != null)
+                    list.Add(filter);
+            }
             if (list.Count > 0)
                 parts.Add(list.Count == 1 ? list[0] : new Or(list));
         }

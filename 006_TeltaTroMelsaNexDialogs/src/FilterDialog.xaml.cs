@@ -377,7 +377,8 @@ namespace TeltaTro.MelsaNex.Dialogs
             {
                 // A value is unquoted only when it has a quote at both ends. Any other value is
                 // passed on unchanged. Stored constants end in a space, which is trimmed first.
-                opString = opString?.Trim();
+                if (opString != null)
+                    opString = opString.Trim();
                 if (opString != null && opString.StartsWith("\"", StringComparison.Ordinal) && opString.EndsWith("\"", StringComparison.Ordinal))
                 {
                     opString = _sortFilterController.GetUnquotedString(opString);

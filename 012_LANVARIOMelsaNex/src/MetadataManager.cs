@@ -792,7 +792,8 @@ namespace LANVARIO.MelsaNex
             // A later SearchCatalogs builds a new control and dock window and wires them again.
             _dockWindow = null;
             _catalogBrowserUserControl = null;
-            _hwndSource?.Dispose();
+            if (_hwndSource != null)
+                _hwndSource.Dispose();
             _hwndSource = null;
         }
 

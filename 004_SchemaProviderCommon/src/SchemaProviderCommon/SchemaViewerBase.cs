@@ -12,8 +12,13 @@ namespace SchemaProviderCommon
     /// </summary>
     public class SchemaViewerBase : IRecordViewer
     {
+        public SchemaViewerBase()
+        {
+            IsEditable = true;
+        }
+
         public virtual string RawValue { get; set; }
-        public bool IsEditable { get; set; } = true;
+        public bool IsEditable { get; set; }
         public UserControl UserControl { get; set; }
         public ICatalogServer CatalogServer { get; set; }
         public string ID { get; set; }

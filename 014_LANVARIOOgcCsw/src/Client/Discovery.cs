@@ -1,4 +1,3 @@
-using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -65,7 +64,12 @@ namespace LANVARIO.Ogc.Csw.Client
 
         public GetRecordsResponse GetRecords(GetRecordsRequest request)
         {
-            using (WebResponse response = Send("GetRecords", null, w => WriteGetRecords(request, w)))
+            MemoryStream body = new MemoryStream();
+            using (XmlWriter w = CreateWriter(body))
+            {
+                WriteGetRecords(request, w);
+            }
+            using (WebResponse response = Send("GetRecords", null, body))
             {
                 return new GetRecordsResponse(response);
             }
@@ -77,17 +81,19 @@ namespace LANVARIO.Ogc.Csw.Client
         /// </summary>
         public GetRecordByIdResponse GetRecordById(ElementSetType elementSet, string outputSchema, string[] ids)
         {
-            using (WebResponse response = Send("GetRecordById", null, w =>
-                {
-                    w.WriteStartElement("csw", "GetRecordById", CswNamespace);
-                    WriteServiceAttributes(w);
-                    if (!string.IsNullOrEmpty(outputSchema))
-                        w.WriteAttributeString("outputSchema", outputSchema);
-                    foreach (string id in ids)
-                        w.WriteElementString("Id", CswNamespace, id);
-                    w.WriteElementString("ElementSetName", CswNamespace, elementSet.ToString());
-                    w.WriteEndElement();
-                }))
+            MemoryStream body = new MemoryStream();
+            using (XmlWriter w = CreateWriter(body))
+            {
+                w.WriteStartElement("csw", "GetRecordById", CswNamespace);
+                WriteServiceAttributes(w);
+                if (!string.IsNullOrEmpty(outputSchema))
+                    w.WriteAttributeString("outputSchema", outputSchema);
+                foreach (string id in ids)
+                    w.WriteElementString("Id", CswNamespace, id);
+                w.WriteElementString("ElementSetName", CswNamespace, elementSet.ToString());
+                w.WriteEndElement();
+            }
+            using (WebResponse response = Send("GetRecordById", null, body))
             {
                 return new GetRecordByIdResponse(response);
             }
@@ -99,19 +105,21 @@ namespace LANVARIO.Ogc.Csw.Client
         /// </summary>
         public InsertMIMDResponse InsertMIMD(InsertMIMDRequest request)
         {
-            using (WebResponse response = Send(InsertMIMDRequest.OperationName, request.Url, w =>
+            MemoryStream body = new MemoryStream();
+            using (XmlWriter w = CreateWriter(body))
+            {
+                w.WriteStartElement("mimd", "InsertMIMDMetadata", InsertMIMDRequest.MimdNamespace);
+                WriteServiceAttributes(w);
+                if (!string.IsNullOrEmpty(request.TargetSchema))
+                    w.WriteAttributeString("targetSchema", request.TargetSchema);
+                using (XmlReader metadata = XmlReader.Create(new StringReader(request.MimdMetadata)))
                 {
-                    w.WriteStartElement("mimd", "InsertMIMDMetadata", InsertMIMDRequest.MimdNamespace);
-                    WriteServiceAttributes(w);
-                    if (!string.IsNullOrEmpty(request.TargetSchema))
-                        w.WriteAttributeString("targetSchema", request.TargetSchema);
-                    using (XmlReader metadata = XmlReader.Create(new StringReader(request.MimdMetadata)))
-                    {
-                        metadata.MoveToContent();
-                        w.WriteNode(metadata, true);
-                    }
-                    w.WriteEndElement();
-                }))
+                    metadata.MoveToContent();
+                    w.WriteNode(metadata, true);
+                }
+                w.WriteEndElement();
+            }
+            using (WebResponse response = Send(InsertMIMDRequest.OperationName, request.Url, body))
             {
                 return new InsertMIMDResponse(response);
             }
@@ -122,25 +130,27 @@ namespace LANVARIO.Ogc.Csw.Client
         #region Request writing
 
         /// <summary>
-        /// Writes the request, posts it to the operation's Post address (or to fallbackUrl, or the
+        /// A writer of a request's XML into body, in UTF-8 without a byte order mark.
+        /// </summary>
+        internal static XmlWriter CreateWriter(MemoryStream body)
+        {
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.Encoding = new System.Text.UTF8Encoding(false);
+            return XmlWriter.Create(body, settings);
+        }
+
+        /// <summary>
+        /// Posts the written request to the operation's Post address (or to fallbackUrl, or the
         /// service's address, when the capabilities give none) with the request timeout, and
         /// returns the answer.
         /// </summary>
-        internal WebResponse Send(string operationName, string fallbackUrl, Action<XmlWriter> write)
+        internal WebResponse Send(string operationName, string fallbackUrl, MemoryStream body)
         {
-            MemoryStream body = new MemoryStream();
-            XmlWriterSettings settings = new XmlWriterSettings();
-            settings.Encoding = new System.Text.UTF8Encoding(false);
-            using (XmlWriter w = XmlWriter.Create(body, settings))
-            {
-                write(w);
-            }
-
             string url = m_service.PostUrl(operationName, fallbackUrl);
             if (m_debugMode)
             {
                 Trace.WriteLine("POST " + url);
-                Trace.WriteLine(settings.Encoding.GetString(body.ToArray()));
+                Trace.WriteLine(new System.Text.UTF8Encoding(false).GetString(body.ToArray()));
             }
 
             OperationTimeouts timeouts = m_service.Timeouts;

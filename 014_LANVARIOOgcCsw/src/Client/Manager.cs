@@ -1,5 +1,6 @@
-using System;
+using System.IO;
 using System.Net;
+using System.Xml;
 using LANVARIO.Ogc.Filter;
 using LANVARIO.Ogc.Ows.Client;
 
@@ -25,20 +26,22 @@ namespace LANVARIO.Ogc.Csw.Client
         /// </summary>
         public int DeleteByFilter(ProtocolMethod method, params IFilter[] filters)
         {
-            using (WebResponse response = m_discovery.Send("Transaction", null, w =>
+            MemoryStream body = new MemoryStream();
+            using (XmlWriter w = Discovery.CreateWriter(body))
+            {
+                w.WriteStartElement("csw", "Transaction", Discovery.CswNamespace);
+                w.WriteAttributeString("xmlns", "ogc", null, Discovery.OgcNamespace);
+                Discovery.WriteServiceAttributes(w);
+                foreach (IFilter filter in filters)
                 {
-                    w.WriteStartElement("csw", "Transaction", Discovery.CswNamespace);
-                    w.WriteAttributeString("xmlns", "ogc", null, Discovery.OgcNamespace);
-                    Discovery.WriteServiceAttributes(w);
-                    foreach (IFilter filter in filters)
-                    {
-                        w.WriteStartElement("Delete", Discovery.CswNamespace);
-                        w.WriteAttributeString("typeName", "csw:Record");
-                        Discovery.WriteConstraint(filter, w);
-                        w.WriteEndElement();
-                    }
+                    w.WriteStartElement("Delete", Discovery.CswNamespace);
+                    w.WriteAttributeString("typeName", "csw:Record");
+                    Discovery.WriteConstraint(filter, w);
                     w.WriteEndElement();
-                }))
+                }
+                w.WriteEndElement();
+            }
+            using (WebResponse response = m_discovery.Send("Transaction", null, body))
             {
                 return new TransactionResponse(response).TotalDeleted;
             }
