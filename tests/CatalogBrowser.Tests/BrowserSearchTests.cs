@@ -27,19 +27,23 @@ namespace CatalogBrowser.Tests
             criteria.TextSemantics.Add(SearchSemantic.Keyword);
             criteria.DateSemantic = SearchSemantic.ModifiedDate;
             criteria.DateFrom = new DateTime(2010, 3, 5);
-            criteria.MapperWindowInfo = new MapperWindowInfo(7, "Map1") { BBox = new WGS84BoundingBox(-10, 40, 5, 52) };
-            criteria.SpatialOperator = SpatialOperatorSelectableEnum.within;
+            criteria.MapperWindowInfo = new MapperWindowInfo(7, "Map1") { BBox = new WGS84BoundingBox(-10.5, 40, 5, 52.25) };
+            criteria.SpatialOperator = SpatialOperatorSelectableEnum.overlap;
 
             XmlDocument doc = OgcFilterTests.WriteFilter(criteria.CreateFilter());
             XmlNamespaceManager ns = new XmlNamespaceManager(doc.NameTable);
             ns.AddNamespace("ogc", "http://www.opengis.net/ogc");
+            ns.AddNamespace("gml", "http://www.opengis.net/gml");
             XmlNode and = doc.SelectSingleNode("/ogc:Filter/ogc:And", ns);
             Assert.Equal(3, and.ChildNodes.Count);
             Assert.Equal(4, and.SelectNodes("ogc:Or/ogc:PropertyIsLike[ogc:Literal='*roads*']", ns).Count);
             XmlNode title = and.SelectSingleNode("ogc:Or/ogc:PropertyIsLike/ogc:PropertyName[.='dc:title']", ns);
             Assert.Equal("http://purl.org/dc/elements/1.1/", title.GetNamespaceOfPrefix("dc"));
             Assert.Equal("2010-03-05T00:00:00", and.SelectSingleNode("ogc:Or/ogc:PropertyIsGreaterThanOrEqualTo[ogc:PropertyName='dct:modified']/ogc:Literal", ns).InnerText);
-            Assert.NotNull(and.SelectSingleNode("ogc:Within", ns));
+            // An overlap with the map window is a BBOX on the record's box, corners written invariant.
+            Assert.Equal("ows:BoundingBox", and.SelectSingleNode("ogc:BBOX/ogc:PropertyName", ns).InnerText);
+            Assert.Equal("-10.5 40", and.SelectSingleNode("ogc:BBOX/gml:Envelope/gml:lowerCorner", ns).InnerText);
+            Assert.Equal("5 52.25", and.SelectSingleNode("ogc:BBOX/gml:Envelope/gml:upperCorner", ns).InnerText);
 
             // Without fields for the chosen semantics the text is looked for in any text.
             criteria.TextSemantics.Clear();
