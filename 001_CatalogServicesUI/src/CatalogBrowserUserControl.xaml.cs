@@ -382,7 +382,7 @@ namespace CatalogServicesUI
             if (record == null || string.IsNullOrEmpty(record.ID))
             {
                 status = Properties.Resources.CBUC_NOIDENTIFIERRECORD;
-                return ViewAgain(record);
+                return record == null ? null : ViewInFull(record.RawValue, record);
             }
             try
             {
@@ -391,32 +391,27 @@ namespace CatalogServicesUI
                 if (response.Records.Count == 0)
                 {
                     status = Properties.Resources.CBUC_NODETAILEDRECORD;
-                    return ViewAgain(record);
+                    return ViewInFull(record.RawValue, record);
                 }
-                IRecordViewer detail = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), response.Records[0].RawValue, record.SchemaInfo);
-                detail.CatalogServer = record.CatalogServer;
-                detail.DetailOutputSchema = record.DetailOutputSchema;
+                IRecordViewer detail = ViewInFull(response.Records[0].RawValue, record);
                 status = Properties.Resources.CBUC_DETAILEDREORDRETRIEVED;
                 return detail;
             }
             catch (Exception ex)
             {
                 status = Properties.Resources.CBUC_NODETAILEDRECORD + " " + ex.Message;
-                return ViewAgain(record);
+                return ViewInFull(record.RawValue, record);
             }
         }
 
         /// <summary>
-        /// The record in a viewer of its own, made again from its XML: a results row already holds
-        /// the record's own control, and the record window cannot take it as its content.
+        /// A viewer of its own for the record's XML (fetched in full, or its own), with the
+        /// record's catalog and detail output schema: a results row already holds the record's own
+        /// control, and the record window cannot take it as its content.
         /// </summary>
-        private static IRecordViewer ViewAgain(IRecordViewer record)
+        private static IRecordViewer ViewInFull(string xmlRecord, IRecordViewer record)
         {
-            if (record == null)
-            {
-                return null;
-            }
-            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), record.RawValue, record.SchemaInfo);
+            IRecordViewer viewer = SchemaViewerFactory.GetViewerForRecord(ElementSetType.Full.ToString(), xmlRecord, record.SchemaInfo);
             if (viewer != null)
             {
                 viewer.CatalogServer = record.CatalogServer;
