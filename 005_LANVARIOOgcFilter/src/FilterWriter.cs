@@ -656,12 +656,12 @@ namespace LANVARIO.Ogc.Filter
                 if (String.IsNullOrEmpty(prefix))
                     prefix = w.LookupPrefix(propertyName.Namespace);
 
-                // With no prefix at all, the namespace is declared as the default namespace of
-                // this element. The text then remains an unprefixed name.
-                if (!String.IsNullOrEmpty(prefix))
-                   w.WriteAttributeString("xmlns", prefix, null, propertyName.Namespace);
-                else
-                   w.WriteAttributeString("xmlns", propertyName.Namespace);
+                // With no prefix at all, the namespace is declared under the prefix "ns", so the
+                // text is a qualified name. The default namespace would leave an unprefixed name
+                // in no namespace, and may already be the OGC namespace of this element.
+                if (String.IsNullOrEmpty(prefix))
+                   prefix = "ns";
+                w.WriteAttributeString("xmlns", prefix, null, propertyName.Namespace);
             }
 
             // The text content is written in "prefix:name" form. For example, prefix "app" and

@@ -38,6 +38,27 @@ namespace CatalogBrowser.Tests
             Assert.Equal<IFilter>(new Contains(pn, box), new Contains(pn, box));
         }
 
+        [Theory]
+        [InlineData("ogc")]
+        [InlineData("")]
+        public void PropertyNameWithNamespaceButNoPrefixIsWrittenQualified(string ogcPrefix)
+        {
+            StringWriter text = new StringWriter();
+            using (XmlWriter w = XmlWriter.Create(text))
+            {
+                w.WriteStartElement(ogcPrefix, "Filter", "http://www.opengis.net/ogc");
+                FilterWriter.Write(new PropertyIsEqualTo(new PropertyName("http://127.0.0.1/app", "Road"), new Literal("A1")), w);
+                w.WriteEndElement();
+            }
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text.ToString());
+            XmlElement pn = (XmlElement)doc.GetElementsByTagName("PropertyName", "http://www.opengis.net/ogc")[0];
+            string[] parts = pn.InnerText.Split(':');
+            Assert.Equal(2, parts.Length);
+            Assert.Equal("Road", parts[1]);
+            Assert.Equal("http://127.0.0.1/app", pn.GetNamespaceOfPrefix(parts[0]));
+        }
+
         [Fact]
         public void SearchTextParserKeepsValuesAndSingleParts()
         {
