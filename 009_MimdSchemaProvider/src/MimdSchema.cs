@@ -1138,12 +1138,13 @@ namespace MimdSchemaProvider
 
 
         /// <summary>
-        /// Needs a prior BeginEdit; with no snapshot, copy is null and the restore throws. The
-        /// snapshot is kept, so cancelling twice restores the same values.
+        /// Without a prior BeginEdit, or after EndEdit, there is no snapshot and the call is
+        /// ignored. The snapshot is kept, so cancelling twice restores the same values.
         /// </summary>
         public void CancelEdit()
         {
-            CopyFrom(copy);
+            if (copy != null)
+                CopyFrom(copy);
         }
 
         /// <summary>

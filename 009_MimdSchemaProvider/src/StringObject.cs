@@ -19,11 +19,11 @@ namespace MimdSchemaProvider
         }
 
         /// <summary>
-        /// A memberwise copy is enough for Value because strings are immutable, so changing the
-        /// copy's Value leaves the original untouched.
+        /// The copy takes Value and the dirty flag; its error list and event subscribers start
+        /// empty, so changing the copy leaves the original and its listeners untouched.
         /// </summary>
         public object Clone()
-        { return MemberwiseClone(); }
+        { return new StringObject { _value = _value, _isDirty = _isDirty }; }
 
         /// <summary>
         /// Never returns null; a null Value becomes an empty string.

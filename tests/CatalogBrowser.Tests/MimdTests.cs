@@ -83,6 +83,9 @@ public class MimdTests
     public void CancelEditRestoresBoxAndCoordinateSystemAndKeepsChangeEvents()
     {
         var mimd = FilledAsFromTabFile();
+        // Without a BeginEdit the call is ignored.
+        mimd.CancelEdit();
+        Assert.Equal("roads", mimd.Title);
         mimd.BeginEdit();
         mimd.BoundingBox.WestBoundLongitude = 5m;
         mimd.CoordinateSystem.Code = "4326";
@@ -96,6 +99,21 @@ public class MimdTests
         mimd.Keywords.Add(new StringObject("transport"));
         mimd.Categories.Add(new StringObject("roads"));
         Assert.Equal(2, changes);
+    }
+
+    [Fact]
+    public void ClonedKeywordIsIndependentOfTheOriginal()
+    {
+        var keywords = new StringObjects();
+        keywords.Add(new StringObject("transport"));
+        int changes = 0;
+        keywords.ListChanged += (s, e) => changes++;
+        var copy = (StringObject)keywords[0].Clone();
+        copy.Value = "roads";
+        copy.AddError("Value", "not allowed");
+        Assert.Equal(0, changes);
+        Assert.Equal("transport", keywords[0].Value);
+        Assert.True(keywords[0].IsValid);
     }
 
     [Fact]
