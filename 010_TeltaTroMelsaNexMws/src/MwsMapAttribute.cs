@@ -31,7 +31,7 @@ namespace TeltaTro.MelsaNex.Mws
         {
             get
             {
-                return !m_resizeMethod.Equals("preserveScale") 
+                return !"preserveScale".Equals(m_resizeMethod)
                     ? "Preserve Zoom" : "Preserve Scale";
             }
             set { this.m_resizeMethod = value.Equals("Preserve Scale") ? "preserveScale" : "preserveZoom"; }
@@ -45,13 +45,13 @@ namespace TeltaTro.MelsaNex.Mws
 
         internal string ImageReprojection
         {
-            get { return m_rasterAttribute.ImageReprojection; }
+            get { return m_rasterAttribute != null ? m_rasterAttribute.ImageReprojection : null; }
             set { this.m_rasterAttribute.ImageReprojection = value; }
         }
 
         internal string ImageResampling
         {
-            get { return m_rasterAttribute.ImageResampling; }
+            get { return m_rasterAttribute != null ? m_rasterAttribute.ImageResampling : null; }
             set { this.m_rasterAttribute.ImageResampling = value; }
         }
 

@@ -48,6 +48,8 @@ namespace TeltaTro.MelsaNex.Mws
                     IsEnabled = Boolean.Parse(strOut);
                 }
 
+                // A self-closing VisibleRange is consumed whole by ReadStartElement and has no end tag.
+                bool isEmpty = xmlReader.IsEmptyElement;
                 xmlReader.ReadStartElement("VisibleRange", MwsConstants.MapBasicWebNamespace);
                 if ("ZoomRange".Equals(xmlReader.Name))
                 {
@@ -66,11 +68,14 @@ namespace TeltaTro.MelsaNex.Mws
 
                     IsSetRange = true;
                 }
-                else
+                else if (!isEmpty)
                 {
                     xmlReader.Skip();
                 }
-                xmlReader.ReadEndElement();
+                if (!isEmpty)
+                {
+                    xmlReader.ReadEndElement();
+                }
             }
 
             if ("Visibility".Equals(xmlReader.Name))

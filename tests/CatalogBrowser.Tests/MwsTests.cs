@@ -1,8 +1,10 @@
 using System;
 using System.Globalization;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Xml;
 using TeltaTro.MelsaNex.Mws;
 using Xunit;
 
@@ -126,6 +128,26 @@ namespace CatalogBrowser.Tests
             Assert.Contains(" Ranges Font (\"Arial\",0,12,0)  ", mb);
             Assert.Contains("From Layer 1\nSet Legend Layer 1 Count Off ", mb);
             Assert.Equal(2, mb.Split(new[] { "Map From" }, StringSplitOptions.None).Length - 1);
+        }
+
+        [Fact]
+        public void SelfClosingVisibleRangeEndsOnlyItself()
+        {
+            string hidden = "<Visibility visible=\"false\"><VisibleRange enabled=\"true\"/></Visibility>";
+            Assert.Contains("Layer 1 Display Off", Generate(Read(Workspace("", Map(Layer("", hidden))))));
+        }
+
+        [Fact]
+        public void DisplayConditionsWithoutResizeMethodOrRasterConditionsGiveDefaults()
+        {
+            BindingFlags flags = BindingFlags.Instance | BindingFlags.NonPublic;
+            Type type = typeof(MwsWorkSpaceReader).Assembly.GetType("TeltaTro.MelsaNex.Mws.MwsMapAttributeReader");
+            XmlReader xml = XmlReader.Create(new StringReader("<DisplayConditions xmlns=\"" + Ns + "\"></DisplayConditions>"));
+            object conditions = Activator.CreateInstance(type, flags, null, new object[] { xml }, null);
+
+            Assert.Equal("Preserve Zoom", type.GetProperty("ResizeMethod", flags).GetValue(conditions));
+            Assert.Null(type.GetProperty("ImageReprojection", flags).GetValue(conditions));
+            Assert.Null(type.GetProperty("ImageResampling", flags).GetValue(conditions));
         }
 
         [Fact]
