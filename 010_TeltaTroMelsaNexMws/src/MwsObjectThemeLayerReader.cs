@@ -379,6 +379,15 @@ namespace TeltaTro.MelsaNex.Mws
 
                     }               
                 }
+                // Without BarBaseSize the chart type and layout are still written, with no sizes.
+                else if (m_barType == BarType.Stacked)
+                {
+                    sb.Append(m_graduatedSize ? " Stacked Bar" : " Stacked Bar Fixed");
+                }
+                else
+                {
+                    sb.Append(m_independent ? " Bar  Normalized " : " Bar ");
+                }
                 if (m_barFrame != null)
                 {
                     m_barFrame.generateMapbasic(sb);
@@ -577,9 +586,9 @@ namespace TeltaTro.MelsaNex.Mws
                 {
                     sb.Append(" Fixed ");
                 }
-                // m_pieBaseSize is dereferenced without a check, so the XML must contain
-                // PieBaseSize. The unit is written even if it is null, which gives Units "".
-                if (m_pieBaseSize.Diameter != null)
+                // Without PieBaseSize no Max Size clause is written. The unit is written even if
+                // it is null, which gives Units "".
+                if (m_pieBaseSize != null && m_pieBaseSize.Diameter != null)
                 {
                     sb.AppendFormat(" Max Size {0} Units \"{1}\" ", m_pieBaseSize.Diameter, m_pieBaseSize.DiameterUnit);
                     // At Value is written only for graduated pies. Vary Size By also requires a
