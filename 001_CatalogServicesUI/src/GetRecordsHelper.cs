@@ -334,9 +334,10 @@ namespace CatalogServicesUI
             // every time we run a GetRecords
             if (_recordTypeToNamespace == null)
             {
-                // Assigned before loading, so a missing or bad config file is tried only once.
-                // After that the map stays empty or partly filled for the life of the process.
-                _recordTypeToNamespace = new Dictionary<string, NamespaceInfo>();
+                // Filled here and published only once loaded, so a query on another thread sees no
+                // map or the whole one. A missing or bad config file leaves the map empty or partly
+                // filled for the life of the process.
+                Dictionary<string, NamespaceInfo> recordTypeToNamespace = new Dictionary<string, NamespaceInfo>();
 
                 // The mapping is read from the executable's own .config file, in
                 // /configuration/NamespaceTranslations/Translation elements with TypeName, Prefix
@@ -351,7 +352,7 @@ namespace CatalogServicesUI
                         // A duplicate TypeName or a missing attribute skips only that Translation.
                         try
                         {
-                            _recordTypeToNamespace.Add(node.Attributes["TypeName"].Value,
+                            recordTypeToNamespace.Add(node.Attributes["TypeName"].Value,
                                 new NamespaceInfo(node.Attributes["Prefix"].Value, node.Attributes["Uri"].Value));
                         }
                         catch (Exception ex)
@@ -364,6 +365,7 @@ namespace CatalogServicesUI
                 {
                     Trace.WriteLine(string.Format("Error loading Namespace Translations from file '{0}'. Error: {1}", configFilePath, ex.Message));
                 }
+                _recordTypeToNamespace = recordTypeToNamespace;
             }
 
             // look up this namespace and add it to the namespace dictionary
