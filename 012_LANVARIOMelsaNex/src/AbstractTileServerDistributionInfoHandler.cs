@@ -78,8 +78,8 @@ namespace LANVARIO.MelsaNex
             }
             if (tileParams.AttributionText != null)
             {
-                // The attribution text is appended without quotes or escaping.
-                sb.Append(" AttributionText ").Append(tileParams.AttributionText);
+                // Quoted as the URL is, so the text stays one string.
+                sb.Append(" AttributionText \"").Append(EscapeQuotes(tileParams.AttributionText)).Append("\"");
             }
             sb.Append(" ").Append(tileParams.CoordSys);
             return sb.ToString();

@@ -223,8 +223,9 @@ namespace LANVARIO.MelsaNex
 
         private bool IsValidBoundsString(string bounds)
         {
-            // Checks only the shape: "Bounds" followed by two parenthesised comma pairs.
-            string pattern = @"Bounds\s*\(\s*.*\s*,\s*.*\s*\)\s*\(\s*.*\s*,\s*.*\s*\)";
+            // Checks only the shape: "Bounds" followed by two parenthesised comma pairs, each
+            // field filled, so the empty fields of missing keys do not pass.
+            string pattern = @"Bounds\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)";
             bool isValid = Regex.IsMatch(bounds, pattern);
             return isValid;
         }

@@ -5,6 +5,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Xml;
 using LANVARIO.MelsaNex;
@@ -32,6 +34,7 @@ namespace CatalogBrowser.Tests
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "Distribution");
             Files["/wfs"] = File.ReadAllBytes(Path.Combine(data, "wfs-capabilities.xml"));
             Files["/maps/World/description.json"] = File.ReadAllBytes(Path.Combine(data, "description.json"));
+            Files["/maps/Plain/description.json"] = Encoding.UTF8.GetBytes("{\"name\":\"Plain\",\"numberOfLevels\":12}");
             MemoryStream zip = new MemoryStream();
             using (ZipArchive archive = new ZipArchive(zip, ZipArchiveMode.Create))
             {
@@ -222,6 +225,18 @@ namespace CatalogBrowser.Tests
         }
 
         [Fact]
+        public void TileServerAttributionIsOneQuotedString()
+        {
+            IDistributionInfoHandler handler = DistributionInfoHandlers.GetHandler(new Link { Url = "http://a.tile.openstreetmap.org/5/10/12.png" });
+            MapBasicTileParams tileParams = new MapBasicTileParams("OSM", MapBasicTileParams.TileType.LevelRowColumn,
+                "http://a.tile.openstreetmap.org/{LEVEL}/{ROW}/{COL}.png", MapBasicTileParams.StartTileNum.Zero, 18, 256, Wgs84);
+            tileParams.AttributionText = "Map data \"OpenStreetMap\" contributors";
+            string statement = (string)handler.GetType().BaseType.GetMethod("BuildMapBasicCreateTableStatement",
+                BindingFlags.NonPublic | BindingFlags.Instance).Invoke(handler, new object[] { tileParams });
+            Assert.EndsWith(" Height 256 AttributionText \"Map data \"\"OpenStreetMap\"\" contributors\" " + Wgs84, statement);
+        }
+
+        [Fact]
         public void RestTileServerTakesEachGoodValueOfItsDescription()
         {
             // The description's tileHeight (-1) is no tile size; the values after it still count.
@@ -230,6 +245,9 @@ namespace CatalogBrowser.Tests
             Assert.Equal("Create Table Streets File \"" + _dir + "\\tile0001\" Type TILESERVER TileType \"LevelRowColumn\" URL \"" + _base +
                 "maps/World/{LEVEL}/{ROW}:{COL}/tile.png\" StartTileNum 1 MaxLevel 12 Height 256 Width 512" +
                 " CoordSys Earth Projection 10, 157, \"m\", 0 Bounds(-100.5,-50) (100,50)", _host.Commands[0]);
+            // A description without bounds keeps those of the coordinate system.
+            Open(_base + "maps/Plain/5/3:4/tile.png", "Plain");
+            Assert.EndsWith(" MaxLevel 12 Height 256 CoordSys Earth Projection 10, 157, \"m\", 0 Bounds (-1, -1) (1, 1)", _host.Commands[2]);
         }
 
         [Fact]
