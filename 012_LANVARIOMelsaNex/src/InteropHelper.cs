@@ -480,11 +480,17 @@ namespace LANVARIO.MelsaNex
             // afterwards.
             string originalCoordSys = GetSessionCoordSys();
             SetSessionCoordSys(csys);
-            // Center and zoom are passed as strings and inserted unchanged, so they must already
-            // use the MapBasic number format with a period decimal separator.
-            string command = string.Format("Set Map Window {0} Center ( {1}, {2} ) Zoom {3} Units \"{4}\"", windowId, centerX, centerY, mapperZoom, unit);
-            TeltaTroApplication.Do(command);
-            SetSessionCoordSys(originalCoordSys);
+            try
+            {
+                // Center and zoom are passed as strings and inserted unchanged, so they must already
+                // use the MapBasic number format with a period decimal separator.
+                string command = string.Format("Set Map Window {0} Center ( {1}, {2} ) Zoom {3} Units \"{4}\"", windowId, centerX, centerY, mapperZoom, unit);
+                TeltaTroApplication.Do(command);
+            }
+            finally
+            {
+                SetSessionCoordSys(originalCoordSys);
+            }
         }
 
         /// <summary>

@@ -2323,12 +2323,12 @@ namespace LANVARIO.MelsaNex
                 throw new ArgumentNullException("path");
             }
 
-            ManagementF.ManagementObjectSearcher mos = new ManagementF.ManagementObjectSearcher();
-
             // Walk up the folder tree one level per pass until a share is found or nothing is
             // left. For example, C:\data\roads.tab is tried first, then C:\data, then C:. A drive
             // root such as "C:" has length 2, so it is still queried. Its parent is the empty
-            // string, which ends the loop.
+            // string, which ends the loop. The searcher and each result collection are disposed
+            // when done with.
+            using (ManagementF.ManagementObjectSearcher mos = new ManagementF.ManagementObjectSearcher())
             while (path.Length >= 2)
             {
                 // Query for shared drive corresponding to the path being searched
@@ -2338,10 +2338,9 @@ namespace LANVARIO.MelsaNex
                 else
                     mos.Query.QueryString = "SELECT Name FROM Win32_share WHERE path ='" + path.Replace(@":", @":\\") + "'";
 
-                ManagementF.ManagementObjectCollection moc = mos.Get();
-
                 // Only a single exact match counts as the share. With zero matches, or with
                 // several, the search moves on to the parent folder.
+                using (ManagementF.ManagementObjectCollection moc = mos.Get())
                 if (moc.Count == 1)
                 {
                     foreach (ManagementF.ManagementObject mo in moc)

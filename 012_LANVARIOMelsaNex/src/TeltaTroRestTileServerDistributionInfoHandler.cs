@@ -92,8 +92,9 @@ namespace LANVARIO.MelsaNex
         {
             try
             {
-                WebClient client = new WebClient();
-                string teltaTroDescription = client.DownloadString(urlToFetchDescription);
+                string teltaTroDescription;
+                using (WebClient client = new WebClient())
+                    teltaTroDescription = client.DownloadString(urlToFetchDescription);
                 // remove variable name and wrapping "{}"
                 // start at "Response" to skip over variable name
                 // this will fail if the variable name is changed

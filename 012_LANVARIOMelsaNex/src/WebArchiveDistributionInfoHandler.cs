@@ -110,10 +110,10 @@ namespace LANVARIO.MelsaNex
         /// <param name="filePath"></param>
         private void DownloadArchive(string url, string filePath)
         {
-            WebClient webDownloader = new WebClient();
             // DownloadFile blocks until done and throws on network or file errors; the client is
-            // not disposed.
-            webDownloader.DownloadFile(url, filePath);
+            // disposed either way.
+            using (WebClient webDownloader = new WebClient())
+                webDownloader.DownloadFile(url, filePath);
         }
     }
 }

@@ -45,7 +45,7 @@ namespace LANVARIO.MelsaNex
                 {
                     if (s.Contains("="))
                     {
-                        string[] values = s.Split('=');
+                        string[] values = s.Split(new char[] { '=' }, 2);
                         _params.Add(values[0].Trim().ToLowerInvariant(),
                             values[1].Trim());
                     }

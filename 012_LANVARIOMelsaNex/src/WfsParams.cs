@@ -27,14 +27,15 @@ namespace LANVARIO.MelsaNex
                 XmlNodeList obList = null;
 
                 System.Net.WebRequest webRequest = System.Net.WebRequest.Create(url);
-                System.Net.WebResponse response = webRequest.GetResponse();
-                System.IO.Stream s = response.GetResponseStream();
-
-                XmlTextReader xmlReader = new XmlTextReader(url, s);
-                xmlReader.XmlResolver = null;
                 XmlDocument xmldoc = new XmlDocument();
-                xmldoc.Load(xmlReader);
-                s.Close();
+                // The response and its stream are closed even when the document fails to load.
+                using (System.Net.WebResponse response = webRequest.GetResponse())
+                using (System.IO.Stream s = response.GetResponseStream())
+                {
+                    XmlTextReader xmlReader = new XmlTextReader(url, s);
+                    xmlReader.XmlResolver = null;
+                    xmldoc.Load(xmlReader);
+                }
 
                 obList = xmldoc.GetElementsByTagName("FeatureType");
 
