@@ -92,8 +92,9 @@ namespace LANVARIO.MelsaNex
         {
             try
             {
-                WebClient client = new WebClient();
-                string teltaTroDescription = client.DownloadString(urlToFetchDescription);
+                string teltaTroDescription;
+                using (WebClient client = new WebClient())
+                    teltaTroDescription = client.DownloadString(urlToFetchDescription);
                 // remove variable name and wrapping "{}"
                 // start at "Response" to skip over variable name
                 // this will fail if the variable name is changed
@@ -223,8 +224,9 @@ namespace LANVARIO.MelsaNex
 
         private bool IsValidBoundsString(string bounds)
         {
-            // Checks only the shape: "Bounds" followed by two parenthesised comma pairs.
-            string pattern = @"Bounds\s*\(\s*.*\s*,\s*.*\s*\)\s*\(\s*.*\s*,\s*.*\s*\)";
+            // Checks only the shape: "Bounds" followed by two parenthesised comma pairs, each
+            // field filled, so the empty fields of missing keys do not pass.
+            string pattern = @"Bounds\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)";
             bool isValid = Regex.IsMatch(bounds, pattern);
             return isValid;
         }
