@@ -147,10 +147,10 @@ public class MimdTests
     public void EditorBindsOnlyToMembersOfTheModel()
     {
         string dir = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "009_MimdSchemaProvider")))
+        while (!Directory.Exists(Path.Combine(dir, "MimdSchemaProvider")))
             dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
         var doc = new XmlDocument();
-        doc.Load(Path.Combine(dir, "009_MimdSchemaProvider", "src", "MimdEditFull.xaml"));
+        doc.Load(Path.Combine(dir, "MimdSchemaProvider", "src", "MimdEditFull.xaml"));
 
         var missing = new List<string>();
         foreach (XmlAttribute attr in doc.SelectNodes("//@*"))
