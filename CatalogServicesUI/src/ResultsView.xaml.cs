@@ -1,5 +1,5 @@
 using Op = LANVARIO.Ogc.Ows.Client.Operation;
-using Ids = LANVARIO.Ogc.Filter.Utilities;
+using FilterUtilities = LANVARIO.Ogc.Filter.Utilities;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -517,7 +517,6 @@ namespace CatalogServicesUI
 			}
 
 
-			IRecordViewer recordViewer = item.Tag as IRecordViewer;
 			try
 			{
 				// GetNext moves the selection within this page and returns null only on its last
@@ -561,7 +560,6 @@ namespace CatalogServicesUI
 			}
 
 
-			IRecordViewer recordViewer = item.Tag as IRecordViewer;
 			try
 			{
 				if (GetPrevious() != null)
@@ -672,7 +670,7 @@ namespace CatalogServicesUI
                     int deleted = 0;
                     try
                     {
-                        LANVARIO.Ogc.Filter.IFilter filter = Ids.CreatePropertyIsEqualToFilter(recordViewer.ID, "Identifier", null);
+                        LANVARIO.Ogc.Filter.IFilter filter = FilterUtilities.CreatePropertyIsEqualToFilter(recordViewer.ID, "Identifier", null);
                         deleted = _manager.DeleteByFilter(LANVARIO.Ogc.Ows.Client.ProtocolMethod.Post, new LANVARIO.Ogc.Filter.IFilter[] { filter });
                         // A delete that matches no record counts as a failure, so the item stays
                         // in the list.
@@ -713,7 +711,7 @@ namespace CatalogServicesUI
 			detailsOutputSchemaContextMenu.Items.Clear();
 			MenuItem menuItem = new MenuItem();
 			menuItem.Header = Properties.Resources.CB_DEFAULT;
-			menuItem.Click += new RoutedEventHandler(m_Click);
+			menuItem.Click += new RoutedEventHandler(outputSchemaMenuItem_Click);
 			detailsOutputSchemaContextMenu.Items.Add(menuItem);
             // GetRecordById is preferred as the source of output schemas; GetRecords is used when
             // the server lacks it.
@@ -726,11 +724,11 @@ namespace CatalogServicesUI
 			{
                 try
                 {
-                    foreach (string init in service.OperationParameterValues(operation, "OutputSchema"))
+                    foreach (string outputSchema in service.OperationParameterValues(operation, "OutputSchema"))
                     {
                         menuItem = new MenuItem();
-                        menuItem.Header = init;
-                        menuItem.Click += new RoutedEventHandler(m_Click);
+                        menuItem.Header = outputSchema;
+                        menuItem.Click += new RoutedEventHandler(outputSchemaMenuItem_Click);
                         detailsOutputSchemaContextMenu.Items.Add(menuItem);
                     }
                 }
@@ -750,7 +748,7 @@ namespace CatalogServicesUI
 			}
 		}
 
-		private void m_Click(object sender, RoutedEventArgs e)
+		private void outputSchemaMenuItem_Click(object sender, RoutedEventArgs e)
 		{
 			
 			MenuItem menuItem = sender as MenuItem;
