@@ -45,7 +45,7 @@ namespace CatalogServicesUI
                 // A missing or unreadable config file ends loading at that point and shows a
                 // message, leaving only providers loaded so far; any failure inside LoadProvider
                 // is traced instead.
-                _ = MessageBox.Show(CatalogServicesUI.Properties.Resources.SVF_ERRORLOADINGSCHEMA);
+                MessageBox.Show(CatalogServicesUI.Properties.Resources.SVF_ERRORLOADINGSCHEMA);
             }
         }
 

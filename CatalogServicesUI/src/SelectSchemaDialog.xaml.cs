@@ -166,7 +166,7 @@ namespace CatalogServicesUI
                             int nonDefaultSchemasCount = 0;
                             int nonDefaultSchemaItem = -1;
                             int iTemIndex = 0;
-                            foreach (object ite in cboOutputSchema.Items as IEnumerable)
+                            foreach (object ite in cboOutputSchema.Items)
                             {
                                 if (ite.ToString() != "http://www.opengis.net/cat/csw/2.0.2")
                                 {
@@ -205,7 +205,6 @@ namespace CatalogServicesUI
             {
                 string appPath = System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 string uiCulture = Thread.CurrentThread.CurrentUICulture.Name;              
-                string fullHelpName;
                 // Looks for a culture-specific help file first, e.g.
                 // "<app>\fr-FR\CatalogBrowser.chm", then falls back to the one beside the
                 // assembly.
@@ -215,10 +214,9 @@ namespace CatalogServicesUI
                 {
                     strUsrHlpFile = System.IO.Path.Combine(appPath, "CatalogBrowser.chm");
                 }
-                fullHelpName = strUsrHlpFile;
                 
                 
-                Help.ShowHelp(null, fullHelpName, HelpNavigator.TopicId, HelpIDs.ID_SelectSchemaWindow);
+                Help.ShowHelp(null, strUsrHlpFile, HelpNavigator.TopicId, HelpIDs.ID_SelectSchemaWindow);
             }
             catch (Exception ex)
             {

@@ -49,7 +49,7 @@ namespace CatalogServicesUI
         {
             // Sets the background from the system window brush so it follows the Windows color
             // scheme.
-            this.Background = (Brush)System.Windows.SystemColors.WindowBrush;
+            this.Background = System.Windows.SystemColors.WindowBrush;
         }
 
         /// <summary>
