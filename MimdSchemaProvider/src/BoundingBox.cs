@@ -23,12 +23,12 @@ namespace MimdSchemaProvider
         /// <summary>
         /// Values are stored as given; no range or west/east ordering check is made here.
         /// </summary>
-        public BoundingBox(decimal westBoundLongitude, decimal southBoundLongitude, decimal eastBoundLongitude, decimal northBoundLongitude)
+        public BoundingBox(decimal westBoundLongitude, decimal southBoundLatitude, decimal eastBoundLongitude, decimal northBoundLatitude)
         {
             WestBoundLongitude = westBoundLongitude;
-            SouthBoundLatitude = southBoundLongitude;
+            SouthBoundLatitude = southBoundLatitude;
             EastBoundLongitude = eastBoundLongitude;
-            NorthBoundLatitude = northBoundLongitude;
+            NorthBoundLatitude = northBoundLatitude;
         }
 
         public decimal WestBoundLongitude
