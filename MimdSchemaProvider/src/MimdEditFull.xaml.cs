@@ -186,7 +186,7 @@ namespace MimdSchemaProvider
             {
                 if (parent is DockPanel)
                 {
-                    DependencyObject child = VisualTreeHelper.GetChild((DockPanel)parent, 0);
+                    DependencyObject child = VisualTreeHelper.GetChild(parent, 0);
                     if (child != null)
                     {
                         if (child is TextBox)

@@ -198,12 +198,10 @@ namespace MimdSchemaProvider
             // tableType Element
             if (!string.IsNullOrEmpty(_tableType))
             {
-                string tableType = _tableType;
                 // The display string is turned back into its stored token. For example, the
                 // localized text at index 3 of TableTypes is written as "Shapefile". Text not in
                 // TableTypes is written as entered.
-                tableType = SwitchStringValues(TableTypes, _tableTypesXML, _tableType);
-                mdWriter.WriteElementString(MIMD_PREFIX, TABLETYPE_ELEMENT_XML, MIMD_NAMESPACE, tableType);
+                mdWriter.WriteElementString(MIMD_PREFIX, TABLETYPE_ELEMENT_XML, MIMD_NAMESPACE, SwitchStringValues(TableTypes, _tableTypesXML, _tableType));
             }
 
             // coordinateSystem Element
@@ -370,11 +368,9 @@ namespace MimdSchemaProvider
             metadataNode = xmlDoc.DocumentElement.SelectSingleNode("mimd:" + TABLETYPE_ELEMENT_XML, xnm);
             if (metadataNode != null)
             {
-                string tableType = metadataNode.InnerText;
                 // The reverse of the mapping used in WriteXML: stored token to localized display
                 // string. An empty element sets TableType to "" and records its validation error.
-                tableType = SwitchStringValues(_tableTypesXML, TableTypes, metadataNode.InnerText);
-                TableType = tableType;
+                TableType = SwitchStringValues(_tableTypesXML, TableTypes, metadataNode.InnerText);
             }
             #endregion tableType
 
@@ -418,23 +414,19 @@ namespace MimdSchemaProvider
                             // decimal point and an exponent, for example "1.5E2" = 150, but no
                             // thousands separators. Empty or other text throws FormatException.
                             // Sides read before the failing one keep their new values.
-                            Decimal westBoundLongitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
-                            this.BoundingBox.WestBoundLongitude = westBoundLongitude;
+                            this.BoundingBox.WestBoundLongitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
                         }
                         else if (childnode.Name.ToLower().Contains("southboundlatitude"))
                         {
-                            Decimal southBoundLatitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
-                            this.BoundingBox.SouthBoundLatitude = southBoundLatitude;
+                            this.BoundingBox.SouthBoundLatitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
                         }
                         else if (childnode.Name.ToLower().Contains("eastboundlongitude"))
                         {
-                            Decimal eastBoundLongitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
-                            this.BoundingBox.EastBoundLongitude = eastBoundLongitude;
+                            this.BoundingBox.EastBoundLongitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
                         }
                         else if (childnode.Name.ToLower().Contains("northboundlatitude"))
                         {
-                            Decimal northBoundLatitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
-                            this.BoundingBox.NorthBoundLatitude = northBoundLatitude;
+                            this.BoundingBox.NorthBoundLatitude = Decimal.Parse(childnode.InnerText, NumberStyles.Float, CultureInfo.InvariantCulture);
                         }
                     }
                 }
