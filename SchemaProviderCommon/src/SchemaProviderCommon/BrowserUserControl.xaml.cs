@@ -158,12 +158,9 @@ namespace SchemaProviderCommon
 
         bool IHostedEditor.Save()
         {
-            bool reSave = false;
             // Runs the page's cbsave function. The result is cast straight to bool, so the page
             // must return a boolean; anything else throws an InvalidCastException.
-            object reSaveObj = webBrowser1.Document.InvokeScript("cbsave");
-            reSave = (bool)reSaveObj;
-            return reSave;
+            return (bool)webBrowser1.Document.InvokeScript("cbsave");
         }
 
         #endregion
