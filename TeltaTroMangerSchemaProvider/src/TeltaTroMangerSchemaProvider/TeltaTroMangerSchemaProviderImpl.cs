@@ -41,8 +41,7 @@ namespace TeltaTroMangerSchemaProvider
             // means no editor rather than an exception.
             try
             {
-                OperationTimeouts timeouts = null;
-                service = new OGC_Service(inputRecord.CatalogServer.Url, timeouts);
+                service = new OGC_Service(inputRecord.CatalogServer.Url, null);
                 if (service == null)
                 {
                     return false;
