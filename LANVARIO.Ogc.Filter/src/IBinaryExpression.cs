@@ -57,14 +57,14 @@ namespace LANVARIO.Ogc.Filter
 			}
 			// Only the same operator matches, so Add(a, b) differs from Sub(a, b); the operands
 			// are compared in order.
-			AbstractBinaryExpression pile = obj as AbstractBinaryExpression;
+			AbstractBinaryExpression other = obj as AbstractBinaryExpression;
 			
-			if(pile == null || pile.GetType() != GetType())
+			if(other == null || other.GetType() != GetType())
 			{
 				return false;
 			}
 			
-			return _expression1.Equals(pile._expression1) && _expression2.Equals(pile._expression2);
+			return _expression1.Equals(other._expression1) && _expression2.Equals(other._expression2);
 
 		}
 
