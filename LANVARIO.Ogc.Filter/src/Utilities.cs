@@ -177,7 +177,7 @@ namespace LANVARIO.Ogc.Filter
             // Handles "[prefix:]name=v1,v2". For example, "app:Road=A1,B2" gives an Or of two
             // conditions on the name Road with prefix "app".
             string prefix = null;
-            string localPropertyName = propertyName; ;
+            string localPropertyName = propertyName;
             string filterPropertyValue = null;
             if (propertyString.Contains("="))
             {
@@ -209,32 +209,27 @@ namespace LANVARIO.Ogc.Filter
             // values still produce conditions, with an empty literal.
             foreach (string s in filterPropertyValue.Split(new char[] { ',' }))
             {
-                IFilter temp = null;
                 PropertyName pn = new PropertyName(Utilities.lookupNamespace(prefix, namespaces), localPropertyName, prefix);
                 switch (filterType)
                 {
                     case FilterType.PropertyIsEqualTo:
                         Literal literalEquals = new Literal(string.Format("{0}", s.Trim()));
-                        temp = new PropertyIsEqualTo(pn, literalEquals);
-                        ors.Add(temp);
+                        ors.Add(new PropertyIsEqualTo(pn, literalEquals));
                         break;
                     case FilterType.PropertyIsLike:
                         // The value is wrapped in "*" wildcards to give a contains match. For
                         // example, "abc" becomes "*abc*" with "*" as the wildcard, "_" as the
                         // single-character marker, and "\\" as the escape.
                         Literal literalLike = new Literal(string.Format("*{0}*", s.Trim()));
-                        temp = new PropertyIsLike("*", "_", "\\", pn, literalLike);
-                        ors.Add(temp);
+                        ors.Add(new PropertyIsLike("*", "_", "\\", pn, literalLike));
                         break;
                     case FilterType.PropertyIsGreaterThanOrEqualTo:
                         Literal literalGT = new Literal(string.Format("{0}", s.Trim()));
-                        temp = new PropertyIsGreaterThanOrEqualTo(pn, literalGT);
-                        ors.Add(temp);
+                        ors.Add(new PropertyIsGreaterThanOrEqualTo(pn, literalGT));
                         break;
                     case FilterType.PropertyIsLessThanOrEqualTo:
                         Literal literalLT = new Literal(string.Format("{0}", s.Trim()));
-                        temp = new PropertyIsLessThanOrEqualTo(pn, literalLT);
-                        ors.Add(temp);
+                        ors.Add(new PropertyIsLessThanOrEqualTo(pn, literalLT));
                         break;
                 }
             }
