@@ -287,8 +287,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = voice.Split(new []{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i].Trim();
-                                                            contactInfo.Telephone.AddVoice(val);
+                                                            contactInfo.Telephone.AddVoice(parts[i].Trim());
                                                         }
                                                     }
                                                     else
@@ -308,8 +307,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = facsimile.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i].Trim();
-                                                            contactInfo.Telephone.AddFacsimile(val);
+                                                            contactInfo.Telephone.AddFacsimile(parts[i].Trim());
                                                         }
                                                     }
                                                     else
@@ -360,8 +358,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = pc.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i].Trim();
-                                                            contactInfo.Address.AddPostalCode(val);
+                                                            contactInfo.Address.AddPostalCode(parts[i].Trim());
                                                         }
                                                     }
                                                     else
@@ -381,8 +378,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = countries.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i].Trim();
-                                                            contactInfo.Address.AddCountry(val);
+                                                            contactInfo.Address.AddCountry(parts[i].Trim());
                                                         }
                                                     }
                                                     else
@@ -402,8 +398,7 @@ namespace LANVARIO.Ogc.Ows.Client
                                                         string[] parts = email.Split(new[]{','});
                                                         for (int i = 0; i < parts.Length; i++)
                                                         {
-                                                            string val = parts[i].Trim();
-                                                            contactInfo.Address.AddElectronicMailAddress(val);
+                                                            contactInfo.Address.AddElectronicMailAddress(parts[i].Trim());
                                                         }
                                                     }
                                                     else
@@ -487,10 +482,8 @@ namespace LANVARIO.Ogc.Ows.Client
             XPathNavigator npath = parent.CreateNavigator();
             NamedWithValues param;
 
-            foreach (XPathNavigator o in npath.SelectChildren(XPathNodeType.Element))
+            foreach (XPathNavigator nav in npath.SelectChildren(XPathNodeType.Element))
             {
-                XPathNavigator nav = (XPathNavigator)o;
-
                 if (nav.LocalName == "Parameter")
                 {
                     param = new NamedWithValues();
@@ -503,9 +496,8 @@ namespace LANVARIO.Ogc.Ows.Client
                     // namespace bound to the prefix "name" at this node.
                     param.Name = nav.GetAttribute("name", nav.GetNamespace("name"));
 
-                    foreach (object o1 in nav.SelectChildren(XPathNodeType.Element))
+                    foreach (XPathNavigator navVal in nav.SelectChildren(XPathNodeType.Element))
                     {
-                        XPathNavigator navVal = (XPathNavigator)o1;
                         param.AddValue(navVal.Value);
                     }
                     parameters.Add(param);
@@ -516,9 +508,8 @@ namespace LANVARIO.Ogc.Ows.Client
                         param = new NamedWithValues();
                         param.Name = XmlUtilities.GetAttributeString(nav, "name");
 
-                        foreach (object o1 in nav.SelectChildren(XPathNodeType.Element))
+                        foreach (XPathNavigator navVal in nav.SelectChildren(XPathNodeType.Element))
                         {
-                            XPathNavigator navVal = (XPathNavigator)o1;
                             param.AddValue(navVal.Value);
                         }
                         constraints.Add(param);
