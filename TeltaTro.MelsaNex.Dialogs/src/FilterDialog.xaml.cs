@@ -12,7 +12,6 @@ namespace TeltaTro.MelsaNex.Dialogs
     using TeltaTro.MelsaNex.DataAccess;
     using TeltaTro.MelsaNex.Interop;
     using TeltaTro.MelsaNex;
-    using Properties = teldalin.Properties;
 
     /// <summary>
     /// Interaction logic for FilterDialog.xaml
