@@ -430,8 +430,7 @@ namespace TeltaTro.MelsaNex.Dialogs
 
                     // Dates and numbers are turned back into edit text for this column through the
                     // controller, using _colIndex.
-                    var formattedExpr = _sortFilterController.FormatEditString(opString, _colIndex, true);
-                    textBox.Text = formattedExpr;
+                    textBox.Text = _sortFilterController.FormatEditString(opString, _colIndex, true);
                     break;
                 case SortItem.ColumnType.NumericColumn:
                     switch (opToken)
@@ -456,8 +455,7 @@ namespace TeltaTro.MelsaNex.Dialogs
                             break;
                     }
 
-                    formattedExpr = _sortFilterController.FormatEditString(opString, _colIndex, true);
-                    textBox.Text = formattedExpr;
+                    textBox.Text = _sortFilterController.FormatEditString(opString, _colIndex, true);
                     break;
                 case SortItem.ColumnType.StringColumn:
                     switch (opToken)
@@ -1482,8 +1480,8 @@ namespace TeltaTro.MelsaNex.Dialogs
         /// Handle changes to the primary value expression
         /// </summary>
         /// <param name="sender">TextBox triggering the event</param>
-        /// <param name="role">Arguments associated with changes to the text</param>
-        private void PrimaryTextChanged(object sender, TextChangedEventArgs role)
+        /// <param name="e">Arguments associated with changes to the text</param>
+        private void PrimaryTextChanged(object sender, TextChangedEventArgs e)
         {
             // Editing clears the marker, which enables Apply again through OkCommandCanExecute.
             errorFlag.Visibility = Visibility.Hidden;
@@ -1493,8 +1491,8 @@ namespace TeltaTro.MelsaNex.Dialogs
         /// Handle changes to the secondary value expression
         /// </summary>
         /// <param name="sender">TextBox containing the text that has changed</param>
-        /// <param name="role">Arguments associated with changes to the text</param>
-        private void SecondaryTextChanged(object sender, TextChangedEventArgs role)
+        /// <param name="e">Arguments associated with changes to the text</param>
+        private void SecondaryTextChanged(object sender, TextChangedEventArgs e)
         {
             errorFlag2.Visibility = Visibility.Hidden;
         }
