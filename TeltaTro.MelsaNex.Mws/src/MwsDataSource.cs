@@ -84,7 +84,7 @@ namespace TeltaTro.MelsaNex.Mws
             }
             else
             {
-                string message = string.Format(callalia.Properties.callalia.MWS_MISSING_ELEMENT, "FileName", m_dsName);
+                string message = string.Format(Properties.Resources.MWS_MISSING_ELEMENT, "FileName", m_dsName);
                 
                 throw new MWSXmlException(message);
             }
@@ -183,7 +183,7 @@ namespace TeltaTro.MelsaNex.Mws
       xmlReader.ReadEndElement();
 
       // Not supported
-      throw new MWSXmlException(callalia.Properties.callalia.MWS_MISQLQUERY_NOTSUPPORTED);
+      throw new MWSXmlException(Properties.Resources.MWS_MISQLQUERY_NOTSUPPORTED);
       }
 
       private static string ConvertMISQLToMapBasicSQL(string misql)

@@ -3,7 +3,7 @@ using System.IO;
 using System.Xml;
 using System.Text;
 using System.Collections.Generic;
-using Resources = callalia.Properties.callalia;
+using TeltaTro.MelsaNex.Mws.Properties;
 
 namespace TeltaTro.MelsaNex.Mws
 {
