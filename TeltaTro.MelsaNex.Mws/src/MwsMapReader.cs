@@ -163,7 +163,7 @@ namespace TeltaTro.MelsaNex.Mws
             //Add physical size
             if (m_MapAttribute != null)
             {
-                if (System.Convert.ToInt32(m_MapAttribute.Height) > 0 && System.Convert.ToInt32(m_MapAttribute.Width) > 0
+                if (m_MapAttribute.Height > 0 && m_MapAttribute.Width > 0
                     && m_parentWKS != null
                     && m_parentWKS.MwsController != null)
                 {

@@ -237,7 +237,7 @@ namespace TeltaTro.MelsaNex.Mws
                 // int.Parse.
                 if (m_height.Equals("native"))
                 {
-                    flags |= (uint)4;   // true size
+                    flags |= (uint)BitmapStyles.NativeSize;   // true size
                 }
                 else if (m_height.Length > 0)
                 {
@@ -246,12 +246,12 @@ namespace TeltaTro.MelsaNex.Mws
 
                 // if background color exists, set the flag
                 if (m_background_color.Length > 0)
-                    flags |= (uint)1;   // transparent background color
+                    flags |= (uint)BitmapStyles.ShowWhiteBackground;   // transparent background color
 
                 if (m_foreground_color.StartsWith(MwsAbstractStyle.RgbStr))
                 {
                     color = ConvertRGBToNumber(m_foreground_color);
-                    flags |= (uint)2;   // apply the foreground color
+                    flags |= (uint)BitmapStyles.ApplyColor;   // apply the foreground color
                 }
 
                 symbolStyleStr.Append("Symbol (");
@@ -272,23 +272,23 @@ namespace TeltaTro.MelsaNex.Mws
                 uint angle = 0;
 
                 if (m_font_weight.Equals("bold"))
-                    fontFlags |= (uint)1;   // 0x0001, if font is bold
+                    fontFlags |= 1;   // 0x0001, if font is bold
 
                 // "box" and "halo" both come from effect-type, so at most one of bits 16 and 256
                 // can ever be set.
                 if (m_effect_type.Equals("box"))
-                    fontFlags |= (uint)16;  // 0x0010
+                    fontFlags |= (uint)TextEffect.Box;  // 0x0010
 
                 if (m_shadow.Equals("true"))
-                    fontFlags |= (uint)32;  // 0x0020, apply drop shadow for font
+                    fontFlags |= 32;  // 0x0020, apply drop shadow for font
 
                 if (m_effect_type.Equals("halo"))
-                    fontFlags |= (uint)256;   // 0x0100, apply halo for font
+                    fontFlags |= (uint)TextEffect.Halo;   // 0x0100, apply halo for font
 
                 // The angle must be a non-negative integer string. A value such as "45.5" or "-10"
                 // makes UInt32.Parse throw.
                 if (m_angle.Length > 0)
-                    angle = (uint)UInt32.Parse(m_angle);
+                    angle = UInt32.Parse(m_angle);
 
                 symbolStyleStr.Append("Symbol (");
                 symbolStyleStr.Append(symbolChar);   // symbol code from font
@@ -833,19 +833,19 @@ namespace TeltaTro.MelsaNex.Mws
 
             // The bits combine. For example, bold, italic and uppercase give 1 | 2 | 512 = 515.
             if (m_font_weight.Equals("bold"))
-                styleFlag |= (UInt32)1;
+                styleFlag |= 1;
             if (m_font_style.Equals("italic"))
-                styleFlag |= (UInt32)2;
+                styleFlag |= (UInt32)FontFaceStyle.Italic;
             if (m_text_decoration.Equals("underline"))
-                styleFlag |= (UInt32)4;
+                styleFlag |= (UInt32)TextDecoration.Underline;
             if (m_shadow.Equals("true"))
-                styleFlag |= (UInt32)32;
+                styleFlag |= 32;
             if (m_effect_type.Equals("halo"))
-                styleFlag |= (UInt32)256;
+                styleFlag |= (UInt32)TextEffect.Halo;
             if (m_text_case.Equals("upper"))
-                styleFlag |= (UInt32)512;
+                styleFlag |= (UInt32)TextCase.AllCaps;
             if (m_expand.Equals("true"))
-                styleFlag |= (UInt32)1024;
+                styleFlag |= 1024;
 
 
             if (m_size_unit.Equals("teltatro:length pt") && m_size.Length > 0)
