@@ -84,9 +84,7 @@ namespace TeltaTro.MelsaNex.Mws
             }
             else
             {
-                string message = string.Format(Properties.Resources.MWS_MISSING_ELEMENT, "FileName", m_dsName);
-                
-                throw new MWSXmlException(message);
+                throw new MWSXmlException(string.Format(Properties.Resources.MWS_MISSING_ELEMENT, "FileName", m_dsName));
             }
             
             xmlReader.ReadEndElement();
@@ -188,9 +186,7 @@ namespace TeltaTro.MelsaNex.Mws
 
       private static string ConvertMISQLToMapBasicSQL(string misql)
       {
-      string s = "";
-
-      return s;
+      return "";
       }
 
       internal override bool generateMapbasic(StringBuilder sb)

@@ -167,8 +167,7 @@ namespace TeltaTro.MelsaNex.Mws
                     && m_parentWKS != null
                     && m_parentWKS.MwsController != null)
                 {
-                    MwsPoint p = new MwsPoint(m_MapAttribute.Width, m_MapAttribute.Height);
-                    MwsPoint pi = m_parentWKS.MwsController.ConvertPixelsToInches(p);
+                    MwsPoint pi = m_parentWKS.MwsController.ConvertPixelsToInches(new MwsPoint(m_MapAttribute.Width, m_MapAttribute.Height));
                     sb.AppendFormat(" Height {0} Units \"in\" Width {1} Units \"in\" ",
                                     MapBasicFormatter.DoubleToMBString(pi.Y),
                                     MapBasicFormatter.DoubleToMBString(pi.X));

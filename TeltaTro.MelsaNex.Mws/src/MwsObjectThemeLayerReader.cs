@@ -695,8 +695,7 @@ namespace TeltaTro.MelsaNex.Mws
                                     string row = xmlReader.GetAttribute("row");
                                     if (row != null)
                                     {
-                                        int i = Int16.Parse(row);
-                                        rowVisible[i - 1] = false;
+                                        rowVisible[Int16.Parse(row) - 1] = false;
                                     }
                                 }
                                 xmlReader.Skip();

@@ -111,9 +111,7 @@ namespace TeltaTro.MelsaNex.Mws
       green = Math.Max(Math.Min(Convert.ToInt32(rgb[1]), 255), 0);
       b = Math.Max(Math.Min(Convert.ToInt32(rgb[2]), 255), 0);
 
-      uint lrgb = (uint)(red * 65536 + green * 256 + b);
-
-      return lrgb;
+      return (uint)(red * 65536 + green * 256 + b);
     }
   }
 }
