@@ -61,8 +61,8 @@ namespace TeltaTro.MelsaNex.Mws
 
             if (xmlReader.IsStartElement() && "LegendRowOverride".Equals(xmlReader.Name))
             {
-                string mm = xmlReader.GetAttribute("visible");
-                if (mm != null && mm.Trim().Equals("false"))
+                string visibleValue = xmlReader.GetAttribute("visible");
+                if (visibleValue != null && visibleValue.Trim().Equals("false"))
                 {
                     visible = false;
                 }

@@ -66,8 +66,8 @@ namespace TeltaTro.MelsaNex.Mws
 
         if (xmlReader.IsStartElement() && "LegendRowOverride".Equals(xmlReader.Name))
         {
-          string mm = xmlReader.GetAttribute("visible");
-          if (mm != null && mm.Trim().Equals("false"))
+          string visibleValue = xmlReader.GetAttribute("visible");
+          if (visibleValue != null && visibleValue.Trim().Equals("false"))
           {
             visible = false;
           }
@@ -160,10 +160,10 @@ namespace TeltaTro.MelsaNex.Mws
 
           if (xmlReader.IsStartElement() && "LegendRowOverride".Equals(xmlReader.Name))
           {
-            string mm = xmlReader.GetAttribute("visible");
+            string visibleValue = xmlReader.GetAttribute("visible");
             // The all-others row is hidden unless visible is "true", ignoring case, which is the
             // opposite of the bins' default.
-            if (mm != null && mm.Trim().ToLower().Equals("true"))
+            if (visibleValue != null && visibleValue.Trim().ToLower().Equals("true"))
             {
               legendRowOverrideForAllOthersStyle = true;
             }

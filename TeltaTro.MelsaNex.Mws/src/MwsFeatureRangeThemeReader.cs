@@ -88,10 +88,10 @@ namespace TeltaTro.MelsaNex.Mws
 
                 if (xmlReader.IsStartElement() && "LegendRowOverride".Equals(xmlReader.Name))
                 {
-                    string mm = xmlReader.GetAttribute("visible");
+                    string visibleValue = xmlReader.GetAttribute("visible");
                     // A bin's row is shown unless visible is exactly "false" after trimming. Any
                     // other value, or no attribute, keeps it on.
-                    if (mm != null && mm.Trim().Equals("false"))
+                    if (visibleValue != null && visibleValue.Trim().Equals("false"))
                     {
                         visible = false;
                     }
@@ -186,10 +186,10 @@ namespace TeltaTro.MelsaNex.Mws
 
                 if (xmlReader.IsStartElement() && "LegendRowOverride".Equals(xmlReader.Name))
                 {
-                    string mm = xmlReader.GetAttribute("visible");
+                    string visibleValue = xmlReader.GetAttribute("visible");
                     // Unlike bins, the all-others row is hidden by default. It is shown only when
                     // visible is "true", ignoring case.
-                    if (mm != null && mm.Trim().ToLower().Equals("true"))
+                    if (visibleValue != null && visibleValue.Trim().ToLower().Equals("true"))
                     {
                         legendRowOverrideForAllOthersStyle = true;
                     }

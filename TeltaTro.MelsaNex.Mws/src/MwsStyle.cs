@@ -106,12 +106,12 @@ namespace TeltaTro.MelsaNex.Mws
       string[] rgb;
       rgb = tmp.Split(new Char[] {','});
 
-      int red, green, b;
+      int red, green, blue;
       red = Math.Max(Math.Min(Convert.ToInt32(rgb[0]), 255), 0);
       green = Math.Max(Math.Min(Convert.ToInt32(rgb[1]), 255), 0);
-      b = Math.Max(Math.Min(Convert.ToInt32(rgb[2]), 255), 0);
+      blue = Math.Max(Math.Min(Convert.ToInt32(rgb[2]), 255), 0);
 
-      return (uint)(red * 65536 + green * 256 + b);
+      return (uint)(red * 65536 + green * 256 + blue);
     }
   }
 }
