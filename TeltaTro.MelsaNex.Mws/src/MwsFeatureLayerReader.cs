@@ -47,7 +47,6 @@ namespace TeltaTro.MelsaNex.Mws
 
             if (xmlReader.IsStartElement() && "BaseFeatureStyle".Equals(xmlReader.Name))
             {
-                // #6223
                 xmlReader.Skip();
             }
 

@@ -81,7 +81,6 @@ namespace TeltaTro.MelsaNex.Mws
 
         internal bool readXml(XmlReader xmlReader)
         {
-            // #6223
             if (xmlReader.IsStartElement("DisplayConditions", MwsConstants.MapBasicWebNamespace))
             {
                 xmlReader.ReadStartElement();
@@ -162,7 +161,6 @@ namespace TeltaTro.MelsaNex.Mws
                         m_resizeMethod = xmlReader.ReadElementString("ResizeMethod", MwsConstants.MapBasicWebNamespace);
                     }
 
-                        //#6223
                     else if (xmlReader.IsStartElement("RasterConditions", MwsConstants.MapBasicWebNamespace))
                     {
                         m_rasterAttribute = new MwsRasterAttributesReader(xmlReader);

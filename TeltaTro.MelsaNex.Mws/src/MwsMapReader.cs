@@ -91,7 +91,6 @@ namespace TeltaTro.MelsaNex.Mws
                 }
             }
             xmlReader.ReadEndElement();
-            // #6223
             if (xmlReader.IsStartElement() && "MapLegendSet".Equals(xmlReader.Name))
             {
                 xmlReader.ReadStartElement("MapLegendSet", MwsConstants.MapBasicWebNamespace);

@@ -64,7 +64,6 @@ namespace TeltaTro.MelsaNex.Mws
                 m_sList.Add(new MwsTextObjectStyle(xmlReader));
             }
 
-              //6223
             else if ("RasterStyle".Equals(xmlReader.Name))
             {
                 m_sList.Add(new MwsRasterStyle(xmlReader));
