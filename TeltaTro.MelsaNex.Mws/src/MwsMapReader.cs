@@ -91,7 +91,6 @@ namespace TeltaTro.MelsaNex.Mws
                 }
             }
             xmlReader.ReadEndElement();
-            // #6223
             if (xmlReader.IsStartElement() && "MapLegendSet".Equals(xmlReader.Name))
             {
                 xmlReader.ReadStartElement("MapLegendSet", MwsConstants.MapBasicWebNamespace);
@@ -163,12 +162,11 @@ namespace TeltaTro.MelsaNex.Mws
             //Add physical size
             if (m_MapAttribute != null)
             {
-                if (System.Convert.ToInt32(m_MapAttribute.Height) > 0 && System.Convert.ToInt32(m_MapAttribute.Width) > 0
+                if (m_MapAttribute.Height > 0 && m_MapAttribute.Width > 0
                     && m_parentWKS != null
                     && m_parentWKS.MwsController != null)
                 {
-                    MwsPoint p = new MwsPoint(m_MapAttribute.Width, m_MapAttribute.Height);
-                    MwsPoint pi = m_parentWKS.MwsController.ConvertPixelsToInches(p);
+                    MwsPoint pi = m_parentWKS.MwsController.ConvertPixelsToInches(new MwsPoint(m_MapAttribute.Width, m_MapAttribute.Height));
                     sb.AppendFormat(" Height {0} Units \"in\" Width {1} Units \"in\" ",
                                     MapBasicFormatter.DoubleToMBString(pi.Y),
                                     MapBasicFormatter.DoubleToMBString(pi.X));

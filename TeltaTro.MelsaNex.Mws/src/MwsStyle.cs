@@ -64,7 +64,6 @@ namespace TeltaTro.MelsaNex.Mws
                 m_sList.Add(new MwsTextObjectStyle(xmlReader));
             }
 
-              //6223
             else if ("RasterStyle".Equals(xmlReader.Name))
             {
                 m_sList.Add(new MwsRasterStyle(xmlReader));
@@ -106,14 +105,12 @@ namespace TeltaTro.MelsaNex.Mws
       string[] rgb;
       rgb = tmp.Split(new Char[] {','});
 
-      int red, green, b;
+      int red, green, blue;
       red = Math.Max(Math.Min(Convert.ToInt32(rgb[0]), 255), 0);
       green = Math.Max(Math.Min(Convert.ToInt32(rgb[1]), 255), 0);
-      b = Math.Max(Math.Min(Convert.ToInt32(rgb[2]), 255), 0);
+      blue = Math.Max(Math.Min(Convert.ToInt32(rgb[2]), 255), 0);
 
-      uint lrgb = (uint)(red * 65536 + green * 256 + b);
-
-      return lrgb;
+      return (uint)(red * 65536 + green * 256 + blue);
     }
   }
 }
