@@ -48,23 +48,23 @@ namespace LANVARIO.MelsaNex
         /// Lookups are case-sensitive. Unknown values come back as given, and a null argument
         /// throws.
         /// </summary>
-        public string TeltaTroToExternal(string externalCoordSys)
+        public string TeltaTroToExternal(string teltaTroCoordSys)
         {
             string val = "";
-            if (!_teltaTroToExternal.TryGetValue(externalCoordSys, out val))
+            if (!_teltaTroToExternal.TryGetValue(teltaTroCoordSys, out val))
             {
-                return externalCoordSys;
+                return teltaTroCoordSys;
             }
 
             return val;
         }
 
-        public string ExternalToTeltaTro(string teltaTroCoordSys)
+        public string ExternalToTeltaTro(string externalCoordSys)
         {
             string val = "";
-            if (!_externalToTeltaTro.TryGetValue(teltaTroCoordSys, out val))
+            if (!_externalToTeltaTro.TryGetValue(externalCoordSys, out val))
             {
-                return teltaTroCoordSys;
+                return externalCoordSys;
             }
 
             return val;
