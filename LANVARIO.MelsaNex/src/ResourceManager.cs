@@ -24,10 +24,10 @@ namespace LANVARIO.MelsaNex
                 {
                     _dictionary = new ResourceDictionary();
                     string assemblyName = Assembly.GetExecutingAssembly().GetName().Name;
-                    string alternateUICulture = "/" + assemblyName + ";component/ResourceDictionary.xaml";
+                    string resourcePath = "/" + assemblyName + ";component/ResourceDictionary.xaml";
                     try
                     {
-                        ((ResourceDictionary)_dictionary).Source = new Uri("pack://application:,,," + alternateUICulture, UriKind.RelativeOrAbsolute);
+                        ((ResourceDictionary)_dictionary).Source = new Uri("pack://application:,,," + resourcePath, UriKind.RelativeOrAbsolute);
                     }
                     catch (Exception)
                     {
@@ -39,7 +39,7 @@ namespace LANVARIO.MelsaNex
                         // Reached with null only when the pack URI assignment threw.
                         if (_dictionary == null)
                         {
-                            _dictionary = Application.LoadComponent(new Uri(alternateUICulture, UriKind.Relative)) as ResourceDictionary;
+                            _dictionary = Application.LoadComponent(new Uri(resourcePath, UriKind.Relative)) as ResourceDictionary;
                         }
                     }
                     catch (Exception ex)
