@@ -45,7 +45,7 @@ namespace LANVARIO.MelsaNex
                 fileName = fileName.Substring(0, maxLen);
             }
             string filePath = string.Format("{0}{1}{2}", preferencePath, fileName, ".tab");
-            string tabFilePath;
+            string wfsFilePath;
             string charset=InteropHelper.GetCharSet();
 
             if (File.Exists(filePath))
@@ -54,11 +54,11 @@ namespace LANVARIO.MelsaNex
                                     ResourceManager.GetString("LANVARIO.MelsaNex.MetadataManager.MessageBox.FileAlreadyExists"), MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation) == DialogResult.Yes)
                 {
                     // The XML definition sits next to the table with the same name.
-                    tabFilePath = Path.ChangeExtension(filePath, ".xml");
-                    this.WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
+                    wfsFilePath = Path.ChangeExtension(filePath, ".xml");
+                    this.WriteWfsFile(wfsFilePath, info, webUrl, wfsParams);
                     // Answering Yes overwrites the existing definition and registers the table
                     // again at the same path.
-                    InteropHelper.RegisterWFSTable(tabFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
+                    InteropHelper.RegisterWFSTable(wfsFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
                 }
                 else
                 {
@@ -77,9 +77,9 @@ namespace LANVARIO.MelsaNex
                     if (saveFileDialog.ShowDialog() == DialogResult.OK)
                     {
                         filePath = saveFileDialog.FileName;
-                        tabFilePath = Path.ChangeExtension(filePath, ".xml");
-                        this.WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
-                        InteropHelper.RegisterWFSTable(tabFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
+                        wfsFilePath = Path.ChangeExtension(filePath, ".xml");
+                        this.WriteWfsFile(wfsFilePath, info, webUrl, wfsParams);
+                        InteropHelper.RegisterWFSTable(wfsFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
                     }
                     else
                     {
@@ -90,9 +90,9 @@ namespace LANVARIO.MelsaNex
             }
             else
             {
-                tabFilePath = Path.ChangeExtension(filePath, ".xml");
-                WriteWfsFile(tabFilePath, info, webUrl, wfsParams);
-                InteropHelper.RegisterWFSTable(tabFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
+                wfsFilePath = Path.ChangeExtension(filePath, ".xml");
+                WriteWfsFile(wfsFilePath, info, webUrl, wfsParams);
+                InteropHelper.RegisterWFSTable(wfsFilePath, wfsParams.MapBasicCoordSys, charset, filePath);
             }
 
             List<FileLaunchInfo> filesToLaunch = new List<FileLaunchInfo>();
