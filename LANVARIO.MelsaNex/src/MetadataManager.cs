@@ -2090,9 +2090,9 @@ namespace LANVARIO.MelsaNex
             {
                 using (Utilities.WaitCursor insertingMetadata = new Utilities.WaitCursor())
                 {
-                    string sMsg = string.Empty;
-                    // sMsg receives the new record's identifier through the ref parameter.
-                    string newMIMDString = GetNewMIMDMetadata(tablePath, ref sMsg);
+                    string identifier = string.Empty;
+                    // The new record's identifier comes back through the ref parameter.
+                    string newMIMDString = GetNewMIMDMetadata(tablePath, ref identifier);
 
                     InsertMIMDRequest insertMIMD = new InsertMIMDRequest(discovery.Service.Url);
                     insertMIMD.MimdMetadata = newMIMDString;
