@@ -2418,10 +2418,10 @@ namespace LANVARIO.MelsaNex
 
         }
 
-        private static void SetCoordSys(string fileName, MimdSchema mimd)
+        private static void SetCoordSys(string tableName, MimdSchema mimd)
         {
-            string coordSysStr = InteropHelper.GetTableInfo(fileName, (int)TableInquireCode.CoordinateString);
-            string datumStr = InteropHelper.GetTableInfo(fileName, (int)TableInquireCode.DatumString);
+            string coordSysStr = InteropHelper.GetTableInfo(tableName, (int)TableInquireCode.CoordinateString);
+            string datumStr = InteropHelper.GetTableInfo(tableName, (int)TableInquireCode.DatumString);
 
             string code = null, codeSpace = null;
             // A table with no coordinate string gets null code and code space.
