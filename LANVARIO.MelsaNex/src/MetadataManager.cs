@@ -812,7 +812,7 @@ namespace LANVARIO.MelsaNex
             if (_hwndSource == null || _hwndSource.IsDisposed)
             {
                 _hwndSource = CreateHwndSource(hMainWnd);
-                _hwndSource.RootVisual = (Visual)rootVisual;
+                _hwndSource.RootVisual = rootVisual;
                 _hwndSource.SizeToContent = System.Windows.SizeToContent.Manual;
             }
 
@@ -1041,7 +1041,7 @@ namespace LANVARIO.MelsaNex
                 return null;
             }
 
-            viewer.CatalogServer = catalogServer as ICatalogServer;
+            viewer.CatalogServer = catalogServer;
 
             return viewer;
         }
