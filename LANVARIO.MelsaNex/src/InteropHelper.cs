@@ -146,8 +146,7 @@ namespace LANVARIO.MelsaNex
             // The window name is inserted unquoted, so it must already be a valid MapBasic
             // expression such as an id or a bare window name.
             string command = string.Format(WINDOW_INFO_COMMAND_FORMAT, windowName, attribute);
-            string res = TeltaTroApplication.Eval(command);
-                return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -169,8 +168,7 @@ namespace LANVARIO.MelsaNex
         public static string GetSelectionInfo(int attribute)
         {
             string command = string.Format(SELECTION_INFO_COMMAND_FORMAT, attribute);
-            string res = TeltaTroApplication.Eval(command);
-                return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -183,8 +181,7 @@ namespace LANVARIO.MelsaNex
         public static string GetLayerInfo(int windowId, int layerNumber, int attribute)
         {
             string command = string.Format(LAYER_INFO_FORMAT, windowId, layerNumber, attribute);
-            string res = TeltaTroApplication.Eval(command);
-                return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -205,8 +202,7 @@ namespace LANVARIO.MelsaNex
         public static string GetLibraryServiceInfo(int attribute)
         {
             string command = string.Format(LIBRARYSERVICE_INFO_FORMAT, attribute);
-            string res = TeltaTroApplication.Eval(command);
-                return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -217,8 +213,7 @@ namespace LANVARIO.MelsaNex
         public static string GetSystemInfo(int attributes)
         {
             string command = string.Format(SYSTEM_INFO_COMMAND_FORMAT, attributes);
-            string res = TeltaTroApplication.Eval(command);
-            return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -248,8 +243,7 @@ namespace LANVARIO.MelsaNex
         public static string GetMapperInfo(int windowId, int infoType)
         {
             string command = string.Format(MAPPER_INFO_FORMAT, windowId, infoType);
-            string res = TeltaTroApplication.Eval(command);
-            return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -546,8 +540,7 @@ namespace LANVARIO.MelsaNex
         public static string GetTableInfo(string tablename, int attribute)
         {
             string command = string.Format("TableInfo({0}, {1})", tablename, attribute);
-            string res = TeltaTroApplication.Eval(command);
-            return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -589,8 +582,7 @@ namespace LANVARIO.MelsaNex
         {
             string command = string.Format("EPSGToCoordSysString$(\"{0}\")", epsgCode);
 
-            string res = TeltaTroApplication.Eval(command);
-                return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -665,8 +657,7 @@ namespace LANVARIO.MelsaNex
             coordSysClause = coordSysClause.Replace("\"", "\"\"");
             string command = string.Format("CoordSysStringToEPSG(\"{0}\")", coordSysClause);
 
-            string res = TeltaTroApplication.Eval(command);
-            return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
@@ -679,8 +670,7 @@ namespace LANVARIO.MelsaNex
             coordSysClause = coordSysClause.Replace("\"", "\"\"");
             string command = string.Format("CoordSysStringToPRJ$(\"{0}\")", coordSysClause);
 
-            string res = TeltaTroApplication.Eval(command);
-            return res;
+            return TeltaTroApplication.Eval(command);
         }
 
         /// <summary>
