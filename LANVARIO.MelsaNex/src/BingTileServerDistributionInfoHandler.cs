@@ -77,7 +77,7 @@ namespace LANVARIO.MelsaNex
                 }
             }
 
-            MapBasicTileParams mbTileParams = new MapBasicTileParams(
+            return new MapBasicTileParams(
                 tableName,
                 MapBasicTileParams.TileType.QuadKey,
                 urlWithTokens.ToString(),
@@ -85,8 +85,6 @@ namespace LANVARIO.MelsaNex
                 DEFAULT_MAX_LEVEL,
                 DEFAULT_HEIGHT,
                 "CoordSys Earth Projection 10, 157, \"m\", 0 Bounds (-20037508.343, -20037508.343) (20037508.343, 20037508.343)");
-
-            return mbTileParams;
         }
         #endregion
     }

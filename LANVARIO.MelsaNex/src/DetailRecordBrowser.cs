@@ -103,8 +103,7 @@ namespace LANVARIO.MelsaNex
             var record = _record;
             record.DetailOutputSchema = outputSchema;
             string currentSchemaName;
-            IRecordViewer detail = CatalogBrowserUserControl.GetDetailRecord(this._discovery, record, out currentSchemaName);
-            return detail;
+            return CatalogBrowserUserControl.GetDetailRecord(this._discovery, record, out currentSchemaName);
 
         }
 
@@ -117,8 +116,7 @@ namespace LANVARIO.MelsaNex
             { 
                 var record = _record;
                 string currentSchemaName;
-                IRecordViewer detail = CatalogBrowserUserControl.GetDetailRecord(this._discovery, record, out currentSchemaName);
-                return detail;
+                return CatalogBrowserUserControl.GetDetailRecord(this._discovery, record, out currentSchemaName);
             }
         }
 

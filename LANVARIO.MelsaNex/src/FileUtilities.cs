@@ -40,9 +40,7 @@ namespace LANVARIO.MelsaNex
             // Produces 32 hex characters, e.g. "3f2504e04f8911d39a0c0305e82c3301" plus the
             // extension.
             guidAsStr = guidAsStr.Replace("-", "");
-            string tempFilePath =  Path.Combine(Path.GetTempPath(), guidAsStr + extension);
-
-            return tempFilePath;      
+            return Path.Combine(Path.GetTempPath(), guidAsStr + extension);
 
         }
 

@@ -137,9 +137,7 @@ namespace LANVARIO.MelsaNex
         #region Helpers
         private static WindowWrapper GetWindowWrapper(int hMainWnd)
         {
-            IntPtr hPtr = new IntPtr(hMainWnd);
-            WindowWrapper ww = new WindowWrapper(hPtr);
-            return ww;
+            return new WindowWrapper(new IntPtr(hMainWnd));
         }
         public static string GetResItemStr(string itemName)
         {
@@ -837,7 +835,7 @@ namespace LANVARIO.MelsaNex
         // -----------------------------------------------------------------------
         private static HwndSource CreateHwndSource(IntPtr hParent)
         {
-            HwndSource hSrc = new System.Windows.Interop.HwndSource(
+            return new System.Windows.Interop.HwndSource(
                 new HwndSourceParameters(ResourceManager.GetString("CatalogBrowser"))
                 {
                     PositionX = 100,
@@ -849,8 +847,6 @@ namespace LANVARIO.MelsaNex
                     UsesPerPixelOpacity = true
                 }
                 );
-
-            return hSrc;
         }
 
         // -------------------------------- GetDockWindowState AS DOCK WINDOW ------

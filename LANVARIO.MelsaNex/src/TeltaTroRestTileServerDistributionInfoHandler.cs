@@ -227,8 +227,7 @@ namespace LANVARIO.MelsaNex
             // Checks only the shape: "Bounds" followed by two parenthesised comma pairs, each
             // field filled, so the empty fields of missing keys do not pass.
             string pattern = @"Bounds\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)\s*\(\s*[^,()\s]+\s*,\s*[^,()\s]+\s*\)";
-            bool isValid = Regex.IsMatch(bounds, pattern);
-            return isValid;
+            return Regex.IsMatch(bounds, pattern);
         }
     }
 }
