@@ -1,9 +1,0 @@
-using System.Windows;
-using System.Windows.Controls;
-using TeltaTro;
-
-
-
-namespace LANVARIO.MelsaNex
-{
-}
