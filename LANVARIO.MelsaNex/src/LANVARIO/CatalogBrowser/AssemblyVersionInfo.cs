@@ -3,7 +3,7 @@ namespace LANVARIO.CatalogBrowser
     internal class AssemblyVersionInfo
     {
         /// <summary>
-        /// These strings are presumably combined into the assembly version as 2.0.2.1262.
+        /// The four parts of the version 2.0.2.1262, kept as strings so they can be joined into version text.
         /// </summary>
         public const string MajorVersion = "2";
         public const string MinorVersion = "0";
