@@ -137,9 +137,7 @@ namespace LANVARIO.MelsaNex
         #region Helpers
         private static WindowWrapper GetWindowWrapper(int hMainWnd)
         {
-            IntPtr hPtr = new IntPtr(hMainWnd);
-            WindowWrapper ww = new WindowWrapper(hPtr);
-            return ww;
+            return new WindowWrapper(new IntPtr(hMainWnd));
         }
         public static string GetResItemStr(string itemName)
         {
@@ -812,7 +810,7 @@ namespace LANVARIO.MelsaNex
             if (_hwndSource == null || _hwndSource.IsDisposed)
             {
                 _hwndSource = CreateHwndSource(hMainWnd);
-                _hwndSource.RootVisual = (Visual)rootVisual;
+                _hwndSource.RootVisual = rootVisual;
                 _hwndSource.SizeToContent = System.Windows.SizeToContent.Manual;
             }
 
@@ -837,7 +835,7 @@ namespace LANVARIO.MelsaNex
         // -----------------------------------------------------------------------
         private static HwndSource CreateHwndSource(IntPtr hParent)
         {
-            HwndSource hSrc = new System.Windows.Interop.HwndSource(
+            return new System.Windows.Interop.HwndSource(
                 new HwndSourceParameters(ResourceManager.GetString("CatalogBrowser"))
                 {
                     PositionX = 100,
@@ -849,8 +847,6 @@ namespace LANVARIO.MelsaNex
                     UsesPerPixelOpacity = true
                 }
                 );
-
-            return hSrc;
         }
 
         // -------------------------------- GetDockWindowState AS DOCK WINDOW ------
@@ -1041,7 +1037,7 @@ namespace LANVARIO.MelsaNex
                 return null;
             }
 
-            viewer.CatalogServer = catalogServer as ICatalogServer;
+            viewer.CatalogServer = catalogServer;
 
             return viewer;
         }
@@ -2090,9 +2086,9 @@ namespace LANVARIO.MelsaNex
             {
                 using (Utilities.WaitCursor insertingMetadata = new Utilities.WaitCursor())
                 {
-                    string sMsg = string.Empty;
-                    // sMsg receives the new record's identifier through the ref parameter.
-                    string newMIMDString = GetNewMIMDMetadata(tablePath, ref sMsg);
+                    string identifier = string.Empty;
+                    // The new record's identifier comes back through the ref parameter.
+                    string newMIMDString = GetNewMIMDMetadata(tablePath, ref identifier);
 
                     InsertMIMDRequest insertMIMD = new InsertMIMDRequest(discovery.Service.Url);
                     insertMIMD.MimdMetadata = newMIMDString;
@@ -2418,10 +2414,10 @@ namespace LANVARIO.MelsaNex
 
         }
 
-        private static void SetCoordSys(string fileName, MimdSchema mimd)
+        private static void SetCoordSys(string tableName, MimdSchema mimd)
         {
-            string coordSysStr = InteropHelper.GetTableInfo(fileName, (int)TableInquireCode.CoordinateString);
-            string datumStr = InteropHelper.GetTableInfo(fileName, (int)TableInquireCode.DatumString);
+            string coordSysStr = InteropHelper.GetTableInfo(tableName, (int)TableInquireCode.CoordinateString);
+            string datumStr = InteropHelper.GetTableInfo(tableName, (int)TableInquireCode.DatumString);
 
             string code = null, codeSpace = null;
             // A table with no coordinate string gets null code and code space.
