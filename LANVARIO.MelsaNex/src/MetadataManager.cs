@@ -353,9 +353,9 @@ namespace LANVARIO.MelsaNex
         {
             int mapperWindowID = InteropHelper.GetMapWindowId();
 
-            string mn = InteropHelper.GetWindowInfo(mapperWindowID, (int)WindowInquireCode.WinInfoWindowName);
+            string windowName = InteropHelper.GetWindowInfo(mapperWindowID, (int)WindowInquireCode.WinInfoWindowName);
 
-            MapperWindowInfo mapperWindow = new MapperWindowInfo(mapperWindowID, mn);
+            MapperWindowInfo mapperWindow = new MapperWindowInfo(mapperWindowID, windowName);
 
             BoundingBox bbox = GetMapperBoundingBox(mapperWindowID);
 
@@ -1371,9 +1371,9 @@ namespace LANVARIO.MelsaNex
             // some new front wnd info here, we can actually make the active window the window
             // we're describing here.
 
-            MapperWindowInfo mis = GetFrontMapperWindowInfo();
+            MapperWindowInfo frontWindow = GetFrontMapperWindowInfo();
 
-            MapperWindowClosedEventArgs ufwArgs = new MapperWindowClosedEventArgs(mis);
+            MapperWindowClosedEventArgs ufwArgs = new MapperWindowClosedEventArgs(frontWindow);
             UpdateFrontWindow(null, ufwArgs);
         }
 
