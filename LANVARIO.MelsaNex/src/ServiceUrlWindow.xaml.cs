@@ -6,12 +6,12 @@ using System.Windows;
 namespace LANVARIO.MelsaNex
 {
     /// <summary>
-    /// Interaction logic for Window1.xaml
+    /// Interaction logic for ServiceUrlWindow.xaml
     /// </summary>
-    public partial class Window1 : Window
+    public partial class ServiceUrlWindow : Window
     {
         private List<string> _registeredURLS = new List<string>();
-        public Window1()
+        public ServiceUrlWindow()
         {
             InitializeComponent();
             _registeredURLS.Add("http://localhost:8080/geonetwork/srv/en/csw");
